@@ -1,0 +1,16 @@
+namespace LanlaZa.Transcoders.RensazaGeometry.Enums
+{
+    using System;
+
+    /// <summary>
+    /// Position 1, normal 2; All is 3 when both are null.
+    /// </summary>
+    [Flags]
+    internal enum VertexNullableProperties : byte
+    {
+        None = 0,
+        Position = 1 << 0,
+        Normal = 1 << 1,
+        All = Position | Normal
+    }
+}
