@@ -32,6 +32,9 @@ namespace LanlaZa.Factories
         /// </summary>
         public static IPersistentFile CreateFile([NotNull] string FilePath, bool OverwriteExisting = true)
         {
+            // Missing parent directories are created first, because the file's watcher needs its
+            // directory to exist.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
             IPersistentFile Result = new IO.File(new Uri(Path.GetFullPath(FilePath)));
             if (Result.Exists)
             {
@@ -43,11 +46,6 @@ namespace LanlaZa.Factories
                     System.IO.File.Delete(FilePath);
             }
 
-            // Missing parent directories are created so the write below does not fail.
-            if (!Directory.Exists(Result.DirectoryPath.LocalPath)) {
-                Directory.CreateDirectory(Result.DirectoryPath.LocalPath);
-            }
-            
             // The file is written as empty UTF-8 with no byte-order mark, so it exists on disk
             // before the handle is returned.
             System.IO.File.WriteAllText(FilePath, string.Empty, _TextEncoding);

@@ -223,7 +223,7 @@ namespace LanlaZa.Transcoders.Rensaza
                     .Slice(0, (int)_EvalBytesToWrite(ThrowHelper.AssertArgumentNotNull(Value))));
 
         /// <inheritdoc/> 
-        public (ContractMarkComponentKey Value, ulong Offset) Transcode(
+        public (ContractMarkComponentKey Value, ulong BytesRead) Transcode(
             ReadOnlySpan<byte> Value)
         {
             // Fixed fields are always present and read first, in the same order they were written.

@@ -190,7 +190,7 @@ namespace LanlaZa.Transcoders.Rensaza
                     .Slice(0, (int)_EvalBytesToWrite(ThrowHelper.AssertArgumentNotNull(Value))));
 
         /// <inheritdoc/> 
-        public (ContractMarkItemComponentKey Value, ulong Offset) Transcode(
+        public (ContractMarkItemComponentKey Value, ulong BytesRead) Transcode(
             ReadOnlySpan<byte> Value)
         {
             // Both GUIDs are read unconditionally, in write order, before the optional name.

@@ -229,7 +229,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
 
         [return: NotNull]
-        public (ModelComponentKey Item1, ulong Item2) Transcode(
+        public (ModelComponentKey Value, ulong BytesRead) Transcode(
             [DisallowNull] ReadOnlySpan<byte> Value)
         {
             var (flags, bytesRead) = _FlagTranscoder.Transcode(Value);

@@ -252,7 +252,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
 
         [return: NotNull]
-        public (IRensazaComponentMap Item1, ulong Item2) Transcode(
+        public (IRensazaComponentMap Value, ulong BytesRead) Transcode(
             [DisallowNull] ReadOnlySpan<byte> Value)
         {
             // Requires at least the 8 header bytes before decoding.

@@ -1,5 +1,6 @@
 using LanlaZa.Transcoders.Interfaces;
 using RensazaCommon.Utilities;
+using Enums = RensazaCommon.Utilities.Enums;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using static RensazaCommon.Utilities.ThrowHelper;

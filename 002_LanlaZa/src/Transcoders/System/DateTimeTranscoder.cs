@@ -1,6 +1,7 @@
 using LanlaZa.Factories;
 using LanlaZa.Transcoders.Interfaces;
 using RensazaCommon.Utilities;
+using Enums = RensazaCommon.Utilities.Enums;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using static RensazaCommon.Utilities.ThrowHelper;

@@ -42,7 +42,7 @@ internal sealed class SingleTranscoder : IByteTranscoder<float> {
 
     /// <inheritdoc
     ///     cref="_Transcode(ReadOnlySpan{byte})" />
-    internal static unsafe (float, ulong) _Transcode(ReadOnlySpan<byte> Value) {
+    internal static unsafe (float Value, ulong BytesRead) _Transcode(ReadOnlySpan<byte> Value) {
         // Reinterprets the first four bytes as a float in native byte order; Value needs at least
         // four bytes.
         fixed (byte* ValuePtr = &Value.GetPinnableReference()) {

@@ -405,7 +405,7 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
         /// <exception cref="OutOfMemoryException"> 
         /// <paramref name="Value"/> contains too many deserialized bytes to represent in memory at once.
         /// </exception>
-        public (ICollection<IAttribute> Value, ulong ByteLength) Transcode([NotNull] ReadOnlySpan<byte> Value)
+        public (ICollection<IAttribute> Value, ulong BytesRead) Transcode([NotNull] ReadOnlySpan<byte> Value)
         {
             // The input is cut to the length given in the header, so any bytes after this
             // collection are ignored.

@@ -63,7 +63,7 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
         /// <exception cref="OutOfMemoryException"> 
         /// <paramref name="Value"/> contains too many deserialized bytes to represent in memory at once.
         /// </exception>
-        public (ISet<IAttribute> Value, ulong ByteLength) Transcode([NotNull] ReadOnlySpan<byte> Value)
+        public (ISet<IAttribute> Value, ulong BytesRead) Transcode([NotNull] ReadOnlySpan<byte> Value)
         {
             // A new HashSet is created on each call. Duplicate attributes in the bytes collapse
             // according to the HashSet's equality, while the returned byte count still covers

@@ -81,7 +81,7 @@ namespace LanlaZa.Transcoders.RensazaCommon.ObjectModel.Memory
                 + Int32Transcoder._Transcode(Value.Length, TypedTarget.Slice(_DataSegmentMarkerSize));
         }
 
-        public (ISectionMarker<int> Value, ulong WroteByteLength) Transcode([NotNull] ReadOnlySpan<byte> Value)
+        public (ISectionMarker<int> Value, ulong BytesRead) Transcode([NotNull] ReadOnlySpan<byte> Value)
         {
             // Exactly the eight record bytes are taken, so trailing data is ignored and a shorter
             // input throws.

@@ -96,7 +96,7 @@ namespace LanlaZa.Transcoders.RensazaCommon.ObjectModel.Memory
             return _Transcode(ThrowHelper.AssertArgumentNotNull(Value), ThrowHelper.AssertArgumentNotNull(Target).Slice(0, _ByteLength));
         }
 
-        public (ISectionMarker<long> Value, ulong WroteByteLength) Transcode([NotNull] ReadOnlySpan<byte> Value)
+        public (ISectionMarker<long> Value, ulong BytesRead) Transcode([NotNull] ReadOnlySpan<byte> Value)
         {
             // Only the first 16 bytes are decoded, and any following data is left for the caller.
             return _Transcode(ThrowHelper.AssertArgumentNotNull(Value).Slice(0, _ByteLength));

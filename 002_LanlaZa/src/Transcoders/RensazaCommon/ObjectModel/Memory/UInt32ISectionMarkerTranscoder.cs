@@ -80,7 +80,7 @@ namespace LanlaZa.Transcoders.RensazaCommon.ObjectModel.Memory
                 + UInt32Transcoder._Transcode(Value.Length, TypedTarget.Slice(_DataSegmentMarkerSize));
         }
 
-        public (ISectionMarker<uint> Value, ulong WroteByteLength) Transcode([NotNull] ReadOnlySpan<byte> Value)
+        public (ISectionMarker<uint> Value, ulong BytesRead) Transcode([NotNull] ReadOnlySpan<byte> Value)
         {
             // Exactly eight bytes are read, and trailing data is ignored.
             var TypedSlicedValue = ThrowHelper.AssertArgumentNotNull(Value).Slice(0, _ByteLength);

@@ -132,7 +132,7 @@ namespace LanlaZa.Transcoders.RensazaCommon.ObjectModel.Memory
         }
 
 
-        public (ISectionMarker<ulong> Value, ulong BytesTranscoded) Transcode(
+        public (ISectionMarker<ulong> Value, ulong BytesRead) Transcode(
             [NotNull] ReadOnlySpan<byte> Value)
         {
             ThrowHelper.AssertArgumentNotNull(Value, null, nameof(Transcode));

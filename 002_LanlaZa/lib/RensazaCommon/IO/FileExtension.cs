@@ -1,0 +1,15 @@
+using RensazaCommon.IO.Interfaces;
+
+namespace RensazaCommon.IO
+{
+    /// <inheritdoc cref="IFileExtension{T}"/>
+    public class FileExtension<T> : IFileExtension<T>
+    {
+        public FileExtension(T Extension)
+        {
+            Value = Extension;
+        }
+
+        public T Value { get; }
+    }
+}
