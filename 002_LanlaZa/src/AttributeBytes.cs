@@ -54,6 +54,19 @@ namespace LanlaZa
                     ValueAssemblyQualifiedNameByteLength)
             { }
 
+            /// <summary>
+            /// Measures <paramref name="Value"/>: its ID and total length, and the byte lengths of
+            /// its name and its value type name.
+            /// </summary>
+            public AttributeByteLengths(
+                [NotNull] IAttribute Value) :
+                this(
+                    Value.ID,
+                    GetTotalByteLength(Value),
+                    Value.Name == null ? 0 : Transcoders.System.StringTranscoder._EvalBytesToWrite(Value.Name),
+                    Value.ValueType == null ? 0 : Transcoders.System.StringTranscoder._EvalBytesToWrite(Value.ValueType.AssemblyQualifiedName))
+            { }
+
 
             public (Guid ID, ulong TotalByteLength) Header { get; }
             public ulong NameByteLength { get; }
@@ -132,7 +145,7 @@ namespace LanlaZa
         /// Serves component bytes from a stream it owns, caching each read buffer by stream
         /// position until the component is popped.
         /// </summary>
-        internal sealed class ComponentProvider : IComponentProvider
+        internal sealed class ComponentProvider : IComponentProvider, IDisposable
         {
             internal IRensazaComponentMap _ComponentMap;
             private ConcurrentDictionary<long, byte[]> _ComponentsData;
@@ -432,7 +445,7 @@ namespace LanlaZa
             /// Peeking reads and caches every section but disposes nothing, so buffers stay rented
             /// until popped or the provider is disposed.
             /// </summary>
-            public IEnumerable<(Guid ID, byte[] Data)> PeakComponentsData<TComponent>()
+            public IEnumerable<(Guid ID, byte[] ComponentData)> PeakComponentsData<TComponent>()
                 where TComponent : IReadOnlyDocumentElement
             {
                 if (_IsDisposed)

@@ -203,7 +203,7 @@ namespace LanlaZa.Rensaza
 
                 _IncrementProgress(0.01f);
 
-                return new DataDocument<ComponentProvider>(RensazaComponent.Get<IDocument>(DocumentComponent.Name, DocumentComponent.ID));
+                return new DataDocument<ComponentProvider>(global::RensazaDocument.Factories.RensazaComponent.Get<IDocument>(DocumentComponent.Name, DocumentComponent.ID));
             }
             catch (IndexOutOfRangeException ex)
             {
@@ -405,7 +405,12 @@ namespace LanlaZa.Rensaza
                     {
                         FileByteLength = _ReadFileByteLength(Slice.Slice(0, RensazaResources._FileSizeBytesPlaceholder.Length), Source);
 
-                        IsValid = _IsValidFileByteLength(FileByteLength);
+                        // A seekable stream shorter than the length in its header holds a
+                        // truncated file.
+                        if (Source.CanSeek && FileByteLength > Source.Length)
+                            _Exceptions.Enqueue(new InvalidDataException(ThrowHelper.GetMessage(ExceptionMessageTemplate.NInvalidOperation, "Incomplete Stream")));
+                        else
+                            IsValid = _IsValidFileByteLength(FileByteLength);
                     }
                 });
                 _IncrementProgress(0.02f);

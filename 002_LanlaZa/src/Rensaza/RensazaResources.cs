@@ -38,7 +38,7 @@ namespace LanlaZa.Rensaza
             { typeof(IContractMark),                RensazaComponentKey.ContractMark },
             { typeof(IContractMarkItem),            RensazaComponentKey.ContractMarkItem },
             { typeof(IDocumentMaterial),            RensazaComponentKey.DocumentMaterial },
-            { typeof(IContractMarkItemGeometry),    RensazaComponentKey.ContractMarkItemGeometry },
+            { typeof(IContractMarkItemGeometry),    RensazaComponentKey.MarkItemGeometry },
             { typeof(IAttributeSet),                RensazaComponentKey.AttributeSet }
         };
 

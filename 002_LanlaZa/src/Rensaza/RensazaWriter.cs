@@ -56,6 +56,14 @@ namespace LanlaZa.Rensaza
 
         private static readonly Int64SectionMarker _DefaultSectionMarker = new Int64SectionMarker(0L, 0L);
 
+        public bool BinaryEncodingEnabled { get; set; } = true;
+
+        public int StreamBufferLength { get; set; }
+
+        public int DesiredIndentationSize { get; set; }
+
+        public bool IndentationEnabled { get; set; }
+
         // write to stream
         public void Write([NotNull] IDocument Source, [NotNull] TStream Destination)
         {

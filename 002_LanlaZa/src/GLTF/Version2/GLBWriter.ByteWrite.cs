@@ -36,6 +36,7 @@ namespace LanlaZa.GLTF.Version2
 					ThrowHelper.Throw(ExceptionTypeTarget.Write, ThrowHelper.GetMessage(ExceptionMessageTemplate.Write, "ReadOnly Stream"), nameof(Write));
 				}
 
+				lock (_ProgressLock) { _Progress = 0f; }	// the writer is reused, so each write starts again
 				_UpdateProgress(0);
 				_MergeBuffers();
 				_WriteHeader();
@@ -43,6 +44,8 @@ namespace LanlaZa.GLTF.Version2
 				_WriteBinaryBufferChunk();
 				_UpdateHeaderFileLength();
 				_Destination.Flush();
+				// The steps' shares add up to 1 only once every JSON fragment is written; the rest is reported here.
+				_UpdateProgress(1f - _Progress);
 				InvokeOnProgressComplete(Destination, EventType.Success, null);
 			}
 			catch (IOException JsonException)
@@ -164,7 +167,7 @@ namespace LanlaZa.GLTF.Version2
 				Task.Run(() => _WriteJsonBytes(JsonWriter =>
 				{
 					JsonWriter.WriteStartObject();
-					JsonWriter.TryWriteProperty("scene", ((IIndexed)_Source.Scene).Index);
+					JsonWriter.TryWriteProperty("scene", ((IIndexed)_Source.Scene)?.Index);
 					JsonWriter.WriteEndObject();
 				}, WriteLock, false))
 			);
@@ -226,12 +229,14 @@ namespace LanlaZa.GLTF.Version2
 			{
 				// After merging, only the first buffer is written as the single binary chunk.
 				var SourceBuffer = _Source.Buffers.First();
-				_WriteBinaryBufferChunkHeader(SourceBuffer.ByteLength);
+				_WriteBinaryBufferChunkHeader((SourceBuffer.ByteLength + 3u) & ~3u);
 
 				// Wraps the destination so the byte-by-byte copy is not one stream call per byte.
 				var BufferedDestination = new BufferedStream(_Destination);
 				SourceBuffer.ForEach<byte>(BufferedDestination.WriteByte);
 				BufferedDestination.Flush();
+				// The chunk is padded with zeros to a 4-byte boundary, as its length above says.
+				_Destination.AlignToBoundary(4u, 0x00);
 			}
 			_UpdateProgress(0.25f);
 		}

@@ -32,6 +32,22 @@ namespace LanlaZa.GLTF.Version2
 		/// Buffers are always merged into one; disabling merging is not supported.
 		/// </summary>
 		public bool MergeBuffers { get => true; set => throw new NotSupportedException(); }
+		/// <summary>
+		/// The output is always binary; setting it is not supported.
+		/// </summary>
+		public bool BinaryEncodingEnabled { get => true; set => throw new NotSupportedException(); }
+		/// <summary>
+		/// The binary chunk is copied through a buffer of this many bytes; setting it is not supported.
+		/// </summary>
+		public int StreamBufferLength { get => 4096; set => throw new NotSupportedException(); }
+		/// <summary>
+		/// The JSON chunk is never indented; setting it is not supported.
+		/// </summary>
+		public int DesiredIndentationSize { get => 0; set => throw new NotSupportedException(); }
+		/// <summary>
+		/// The JSON chunk is never indented; setting it is not supported.
+		/// </summary>
+		public bool IndentationEnabled { get => false; set => throw new NotSupportedException(); }
 
 		public GLBWriter()
 		{

@@ -113,6 +113,15 @@ namespace LanlaZa.GLTF.Version2
         }
 
         public GLTFContainerFormat ContainerFormat { get; set; }
+
+        public bool BinaryEncodingEnabled { get; set; } = true;
+
+        public int StreamBufferLength { get; set; }
+
+        public int DesiredIndentationSize { get; set; }
+
+        public bool IndentationEnabled { get; set; }
+
         public bool MergeBuffers
         {
             // Binary output always reports merged buffers, whatever was set.

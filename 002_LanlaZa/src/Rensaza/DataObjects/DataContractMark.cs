@@ -33,9 +33,9 @@ namespace LanlaZa.Rensaza.DataObjects
             _ContractMarkItems = new ContractMarkElementCollection<IContractMarkItem>(this);
             _ContractMarks = new ContractMarkElementCollection<IContractMark>(this);
 
-            // Attributes is read here before _DecoratedResolver is assigned, so the resolver
-            // receives whatever the base class returns at this point, not its own resolved set.
-            _DecoratedResolver = new DecoratedResolver(Key, ComponentProvider, Attributes);
+            // The base class's own set is handed to the resolver, which fills it on first read; the
+            // overridden Attributes cannot be read before _DecoratedResolver is assigned.
+            _DecoratedResolver = new DecoratedResolver(Key, ComponentProvider, base.Attributes);
 
             Name = Key.Name;
 
@@ -290,7 +290,7 @@ namespace LanlaZa.Rensaza.DataObjects
             }
         }
 
-        public IContractMarkElement TryGetValue(Guid ID) => ContractMarks.TryGetValue(ID) ?? ContractMarkItems.TryGetValue(ID);
+        public IContractMarkElement TryGetValue(Guid ID) => (IContractMarkElement)ContractMarks.TryGetValue(ID) ?? ContractMarkItems.TryGetValue(ID);
 
         IEnumerator IEnumerable.GetEnumerator()
         {

@@ -16,9 +16,9 @@ namespace LanlaZa.Rensaza.DataObjects
         public DataContractMarkItem(Guid ID, ContractMarkItemComponentKey Key, IComponentProvider ComponentProvider)
             : base(ID, Key.AttributesID)
         {
-            // Attributes is read before _DecoratedResolver is assigned, so the resolver gets the
-            // base class value.
-            _DecoratedResolver = new DecoratedResolver(Key, ComponentProvider, Attributes);
+            // The resolver gets the base class's own set; the overridden Attributes cannot be read
+            // before _DecoratedResolver is assigned.
+            _DecoratedResolver = new DecoratedResolver(Key, ComponentProvider, base.Attributes);
 
             Name = Key.Name;
 

@@ -205,7 +205,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
 
         [return: NotNull]
-        (IModelComponentKey Item1, ulong Item2) IByteTranscoder<IModelComponentKey>.Transcode(
+        (IModelComponentKey Value, ulong BytesRead) IByteTranscoder<IModelComponentKey>.Transcode(
             [DisallowNull] ReadOnlySpan<byte> Value)
         {
             var x = Transcode(Value);

@@ -281,7 +281,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
 
         [return: NotNull]
-        (IReadOnlyRensazaComponentMap Item1, ulong Item2) IByteTranscoder<IReadOnlyRensazaComponentMap>.Transcode(
+        (IReadOnlyRensazaComponentMap Value, ulong BytesRead) IByteTranscoder<IReadOnlyRensazaComponentMap>.Transcode(
             [DisallowNull] ReadOnlySpan<byte> Value)
         {
             ThrowHelper.AssertArgumentNotNull(Value).Length.CheckRangeThrow(_HeaderByteLength);

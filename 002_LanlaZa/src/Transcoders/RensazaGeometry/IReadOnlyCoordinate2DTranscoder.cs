@@ -94,7 +94,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry
       return _Transcode(Value.AssertArgumentNotNull(), Target.AssertArgumentNotNull().Slice(0, _ByteLength));
     }
 
-    public (IReadOnlyCoordinate2D Value, UInt64 BytesTranscoded) Transcode([NotNull] ReadOnlySpan<Byte> Value)
+    public (IReadOnlyCoordinate2D Value, UInt64 BytesRead) Transcode([NotNull] ReadOnlySpan<Byte> Value)
     {
       // Only the first 8 bytes are decoded, and any extra input is ignored. Shorter input throws
       // at Slice.

@@ -34,9 +34,9 @@ namespace LanlaZa.Transcoders.RensazaGeometry
         {
             // X and Y are written at 0 and one float length, and Z at the end of the 2D part; the
             // caller must supply at least _ByteLength bytes or the slices throw.
-            _ = SingleTranscoder._Transcode(value: Value.X, target: Target.Slice(start: 0, length: SingleTranscoder._ByteLength));
-            _ = SingleTranscoder._Transcode(value: Value.Y, target: Target.Slice(start: (Int32)SingleTranscoder._ByteLength, length: SingleTranscoder._ByteLength));
-            _ = SingleTranscoder._Transcode(value: Value.Z, target: Target.Slice(start: (Int32)_ZPlaneOffset, length: SingleTranscoder._ByteLength));
+            _ = SingleTranscoder._Transcode(Value: Value.X, Target: Target.Slice(start: 0, length: SingleTranscoder._ByteLength));
+            _ = SingleTranscoder._Transcode(Value: Value.Y, Target: Target.Slice(start: (Int32)SingleTranscoder._ByteLength, length: SingleTranscoder._ByteLength));
+            _ = SingleTranscoder._Transcode(Value: Value.Z, Target: Target.Slice(start: (Int32)_ZPlaneOffset, length: SingleTranscoder._ByteLength));
 
             return _ByteLength;
         }

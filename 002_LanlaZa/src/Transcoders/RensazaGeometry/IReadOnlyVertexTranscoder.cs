@@ -40,7 +40,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry
         {
             return _IReadOnlyCoordinateTypeName switch
             {
-                nameof(IReadOnlyCoordinate) => IReadOnlyCoordinateTranscoder._ByteLength,
+                nameof(IReadOnlyCoordinate) => SingleTranscoder._ByteLength,
                 nameof(IReadOnlyCoordinate2D) => IReadOnlyCoordinate2DTranscoder._ByteLength,
                 nameof(IReadOnlyCoordinate3D) => IReadOnlyCoordinate3DTranscoder._ByteLength,
                 _ => ThrowHelper.Throw(ExceptionTypeTarget.InvalidOperation, ThrowHelper.GetMessage(ExceptionMessageTemplate.ValueNotSupported, _IReadOnlyCoordinateTypeName), nameof(_GetCoordinatesByteLength))

@@ -158,7 +158,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 			{
 				_ProgressEmitter.OnNodeBuilderProgressUpdated
 				(
-					Sender: this, TheEventArgs: new ProgressEventArgs<AggregateException>(
+					se: this, ev: new ProgressEventArgs<AggregateException>(
 						Progress: Convert.ToSingle(1 / SourceCount),
 						TheException: null,
 						paramEventType: EventType.Default

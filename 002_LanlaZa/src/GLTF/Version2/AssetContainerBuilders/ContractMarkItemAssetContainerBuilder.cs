@@ -120,8 +120,8 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 			: base()
 		{
 			_ProgressEmitter = new AssetContainerBuilderProgressEmitter(
-				paramProgressAction: base.InvokeOnProgressUpdated,
-				paramProgressEventSubscribed: base.IsOnProgressUpdatedSubscribedTo);
+				ProgressUpdatedDelegate: base.InvokeOnProgressUpdated,
+				ShouldExecute: base.IsOnProgressUpdatedSubscribedTo);
 		}
 
 		#endregion Constructors

@@ -1,6 +1,6 @@
 namespace LanlaZa.Transcoders.Rensaza.Enums
 {
-    using System;
+    using global::System;
 
     /// <summary>
     /// Same bit layout as the model key flags: 1 name, 2 mark IDs, 4 mark item IDs.

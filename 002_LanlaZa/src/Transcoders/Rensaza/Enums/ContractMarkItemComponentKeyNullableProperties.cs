@@ -1,6 +1,6 @@
 namespace LanlaZa.Transcoders.Rensaza.Enums
 {
-    using System;
+    using global::System;
 
     /// <summary>
     /// Only the name can be null for a mark item key; All equals Name.

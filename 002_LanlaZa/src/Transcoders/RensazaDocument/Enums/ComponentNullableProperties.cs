@@ -1,6 +1,6 @@
 namespace LanlaZa.Transcoders.RensazaDocument.Enums
 {
-    using System;
+    using global::System;
 
     /// <summary>
     /// Only the name bit exists, so All and Name share the value 1.

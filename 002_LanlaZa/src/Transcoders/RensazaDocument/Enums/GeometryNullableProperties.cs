@@ -1,6 +1,6 @@
 namespace LanlaZa.Transcoders.RensazaDocument.Enums
 {
-    using System;
+    using global::System;
 
     /// <summary>
     /// Marks a null mesh (1) and/or material (2); All is 3.

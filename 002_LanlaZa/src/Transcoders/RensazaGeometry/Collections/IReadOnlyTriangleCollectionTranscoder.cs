@@ -7,7 +7,7 @@ using LanlaZa.Transcoders.Interfaces;
 using LanlaZa.Transcoders.System;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using static RensazaCommon.Utilities.Enums;
+using RensazaCommon.Utilities.Enums;
 
 namespace LanlaZa.Transcoders.RensazaGeometry.Collections
 {
@@ -153,6 +153,12 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Collections
                                                   Value.GetType()),
                                    MemberName: nameof(EvalBytesToWrite));
             }
+
+        }
+        public byte[] Transcode([NotNull] IReadOnlyTriangleCollection<TCoordinate> Value)
+        {
+
+            return new IReadOnlyVertexCollectionTranscoder<TCoordinate>().Transcode(Value);
 
         }
         public ulong Transcode([NotNull] IReadOnlyTriangleCollection<TCoordinate> Value,

@@ -10,7 +10,7 @@ using LanlaZa.Transcoders.System;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using static RensazaCommon.Utilities.Enums;
+using RensazaCommon.Utilities.Enums;
 
 namespace LanlaZa.Transcoders.RensazaGeometry.Collections
 {

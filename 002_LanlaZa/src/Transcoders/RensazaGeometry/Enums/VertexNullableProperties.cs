@@ -5,7 +5,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Enums
     /// <summary>
     /// Position 1, normal 2; All is 3 when both are null.
     /// </summary>
-    [Flags]
+    [global::System.Flags]
     internal enum VertexNullableProperties : byte
     {
         None = 0,

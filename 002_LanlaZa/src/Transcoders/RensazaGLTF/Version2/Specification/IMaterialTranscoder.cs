@@ -258,7 +258,7 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
       return _Transcode(Value.AssertArgumentNotNull(), Target.AssertArgumentNotNull().Slice(0, (Int32)_EvalBytesToWrite(Value)));
     }
 
-    public (IMaterial Value, UInt64 BytesTranscoded) Transcode([NotNull] ReadOnlySpan<Byte> Value)
+    public (IMaterial Value, UInt64 BytesRead) Transcode([NotNull] ReadOnlySpan<Byte> Value)
     {
       // Input is cut to the length given by its own flags and sections, so trailing bytes are
       // ignored.

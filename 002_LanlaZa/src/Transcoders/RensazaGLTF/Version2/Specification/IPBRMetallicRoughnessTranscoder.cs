@@ -33,8 +33,9 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
 
     private static Byte _GetFixedSegmentByteLength()
     {
-      // 25 bytes for the base colour plus 4 + 4 for the two factors gives a 33-byte fixed segment.
-      return (Byte)(25 +
+      // 25 bytes for the base colour (room for a scaled colour; an unscaled one takes 17 and is
+      // followed by 8 zero bytes) plus 4 + 4 for the two factors gives a 33-byte fixed segment.
+      return (Byte)(IColourTranscoder._ScaledByteLength +
                     SingleTranscoder._EvalBytesToWrite() * 2); // MetallicFactor & RoughnessFactor
     }
 
@@ -75,8 +76,9 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
       IColour baseColor = colourDetails.Value;
       UInt64 transcodedToFromColour = colourDetails.BytesTranscoded;
 
-      // The total consumed is the name length plus the counts returned for the three fixed fields.
-      return (GLTFv2.GetPBRMetallicRoughness(baseColor, metallicFactor, roughnessFactor, name), transcodedFromName + transcodedToFromColour + transcodedToFromMetallic + transcodedToFromRough);
+      // The total consumed is the name length plus the whole fixed segment, whatever the colour
+      // took of the room reserved for it, so that reading ends where writing did.
+      return (GLTFv2.GetPBRMetallicRoughness(baseColor, metallicFactor, roughnessFactor, name), transcodedFromName + _FixedSegmentByteLength);
     }
 
     internal static UInt64 _EvalBytesToRead(ReadOnlySpan<Byte> Value)
@@ -124,7 +126,7 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
       return transcodedLength;
     }
 
-    public (IPBRMetallicRoughness Value, UInt64 BytesTranscoded) Transcode([NotNull] ReadOnlySpan<Byte> Value)
+    public (IPBRMetallicRoughness Value, UInt64 BytesRead) Transcode([NotNull] ReadOnlySpan<Byte> Value)
     {
       // The declared total length is compared with the input before any decoding, so truncated
       // input throws instead of reading past its end.
