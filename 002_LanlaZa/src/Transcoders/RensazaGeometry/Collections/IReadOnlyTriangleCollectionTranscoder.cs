@@ -158,7 +158,15 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Collections
         public byte[] Transcode([NotNull] IReadOnlyTriangleCollection<TCoordinate> Value)
         {
 
-            return new IReadOnlyVertexCollectionTranscoder<TCoordinate>().Transcode(Value);
+            IReadOnlyVertexCollectionTranscoder<TCoordinate>
+                ._ExecNotNullAsserts(Value, MemberName: nameof(Transcode));
+
+            // The buffer is sized exactly, so the returned array holds only the encoded collection.
+            var vBuffer = new byte[_EvalBytesToWrite(Value)];
+
+            _Transcode(Value, vBuffer);
+
+            return vBuffer;
 
         }
         public ulong Transcode([NotNull] IReadOnlyTriangleCollection<TCoordinate> Value,
