@@ -7,6 +7,7 @@ using RensazaCommon.Utilities;
 using RensazaCommon.Utilities.Enums;
 using RensazaGLTF.Version2.Interop.Interfaces;
 using RensazaGLTF.Version2.Specification.Interfaces;
+using LanlaZa.Extensions.RensazaGLTF.Version2.Specification.Interfaces;
 using LanlaZa.Extensions.System.Text.Json;
 using System;
 using System.Collections.Generic;
@@ -78,7 +79,7 @@ namespace LanlaZa.GLTF.Version2
 
 					// An object holding no properties is only its enclosing bytes, so nothing is
 					// written for it.
-					if (JsonStream.Length > EnclosingLength)
+					if (JsonStream.Length > EnclosingLength + 1)
 					{
 						// Seeking to the start returns 0, so Offset is 1 and the leading brace
 						// written by the nested writer is skipped.
@@ -163,13 +164,23 @@ namespace LanlaZa.GLTF.Version2
 			_WriteJsonChunkHeader();
 			_Destination.WriteByte(0x7B);				// {
 
+			// Each fragment is an object whose braces _WriteJsonBytes strips, so the fragments join
+			// into the one top-level object in whatever order they finish.
 			Task.WaitAll(
+				Task.Run(() => _WriteJsonBytes(_Source.Asset.ToJson, WriteLock)),
 				Task.Run(() => _WriteJsonBytes(JsonWriter =>
 				{
 					JsonWriter.WriteStartObject();
 					JsonWriter.TryWriteProperty("scene", ((IIndexed)_Source.Scene)?.Index);
 					JsonWriter.WriteEndObject();
-				}, WriteLock, false))
+				}, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.Scenes.ToJson, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.Nodes.ToJson, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.Meshes.ToJson, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.Materials.ToJson, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.Accessors.ToJson, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.BufferViews.ToJson, WriteLock)),
+				Task.Run(() => _WriteJsonBytes(_Source.Buffers.ToJson, WriteLock))
 			);
 
 			// Steps back one byte so the closing brace overwrites the last written byte, which is
