@@ -152,9 +152,10 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
 
                     // PrimaryColor holds red in the low byte and blue in the third byte, while
                     // FromArgb reads the low byte as blue. Swapping R and B corrects this. For
-                    // example, 0x0000FF gives B=255, and after the swap it is pure red.
+                    // example, 0x0000FF gives B=255, and after the swap it is pure red. The colour
+                    // reference has no alpha byte, so the colour is made opaque.
                     var swap = colour.R;
-                    colour = Color.FromArgb(colour.A, colour.B, colour.G, swap);
+                    colour = Color.FromArgb(255, colour.B, colour.G, swap);
                 }
             }
             else
