@@ -16,47 +16,11 @@ namespace AC.Shared.Geometry
 
         /// <summary>Creates a matrix from nine values a to i, row by row, as in SolidWorks' transform arrays.</summary>
         /// <param name="Values">The nine values; the first three are the image of the X axis.</param>
-        /// <exception cref="ArgumentNullException"><paramref name="Values"/> is null.</exception>
-        /// <exception cref="ArgumentException"><paramref name="Values"/> does not hold nine values.</exception>
         public Matrix3(double[] Values)
         {
-            if (Values == null)
-                throw new ArgumentNullException(nameof(Values));
-            if (Values.Length != 9)
-                throw new ArgumentException($"A Matrix3 needs 9 values, not {Values.Length}.", nameof(Values));
-
             _A = Values[0]; _B = Values[1]; _C = Values[2];
             _D = Values[3]; _E = Values[4]; _F = Values[5];
             _G = Values[6]; _H = Values[7]; _I = Values[8];
-        }
-
-        /// <summary>Gets one value of the matrix.</summary>
-        /// <param name="Row">The row, 0 to 2; row n is the image of axis n.</param>
-        /// <param name="Column">The column, 0 to 2.</param>
-        /// <returns>The value.</returns>
-        /// <exception cref="ArgumentOutOfRangeException">Row or column is outside 0 to 2.</exception>
-        public double this[int Row, int Column]
-        {
-            get
-            {
-                if (Row < 0 || Row > 2)
-                    throw new ArgumentOutOfRangeException(nameof(Row));
-                if (Column < 0 || Column > 2)
-                    throw new ArgumentOutOfRangeException(nameof(Column));
-
-                switch (Row * 3 + Column)
-                {
-                    case 0: return _A;
-                    case 1: return _B;
-                    case 2: return _C;
-                    case 3: return _D;
-                    case 4: return _E;
-                    case 5: return _F;
-                    case 6: return _G;
-                    case 7: return _H;
-                    default: return _I;
-                }
-            }
         }
 
         internal static Matrix3 Scale(double S)

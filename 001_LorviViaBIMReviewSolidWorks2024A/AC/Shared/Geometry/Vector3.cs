@@ -24,15 +24,8 @@ namespace AC.Shared.Geometry
 
         /// <summary>Creates a vector from an array of exactly three coordinates: X, Y and Z.</summary>
         /// <param name="Xyz">The coordinates, X first.</param>
-        /// <exception cref="ArgumentNullException"><paramref name="Xyz"/> is null.</exception>
-        /// <exception cref="ArgumentException"><paramref name="Xyz"/> does not hold three values.</exception>
         public Vector3(double[] Xyz)
         {
-            if (Xyz == null)
-                throw new ArgumentNullException(nameof(Xyz));
-            if (Xyz.Length != 3)
-                throw new ArgumentException($"A Vector3 needs 3 coordinates, not {Xyz.Length}.", nameof(Xyz));
-
             X = Xyz[0];
             Y = Xyz[1];
             Z = Xyz[2];
@@ -167,13 +160,6 @@ namespace AC.Shared.Geometry
                 hash = hash * 397 ^ Y.GetHashCode();
                 return hash * 397 ^ Z.GetHashCode();
             }
-        }
-
-        /// <summary>Formats the vector as (X, Y, Z).</summary>
-        /// <returns>The text.</returns>
-        public override string ToString()
-        {
-            return FormattableString.Invariant($"({X}, {Y}, {Z})");
         }
 
         internal static double Dot(Vector3 A, Vector3 B)
