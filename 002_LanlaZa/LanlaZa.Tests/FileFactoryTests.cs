@@ -39,7 +39,6 @@ namespace LanlaZa.Tests
 
             Assert.True(System.IO.File.Exists(Path.Combine(_Directory, "sub", "data.bin")));
             Assert.Equal("data", File.Name);
-            _WaitFor(() => File.Exists);
 
             File.Append(new byte[] { 1, 2, 3 });
             File.Write(new byte[] { 9 }, 5);
@@ -69,6 +68,8 @@ namespace LanlaZa.Tests
         [Fact]
         public void OpenFile_Missing_ThrowsFileNotFound()
         {
+            Assert.Throws<FileNotFoundException>(() => FileFactory.OpenFile(_Directory, "missing.bin"));
+
             Directory.CreateDirectory(_Directory);
 
             Assert.Throws<FileNotFoundException>(() => FileFactory.OpenFile(_Directory, "missing.bin"));

@@ -170,5 +170,39 @@ namespace LanlaZa.Tests
             Assert.Equal(EventType.Exception, Written.Type);
             Assert.NotNull(Written.Exception);
         }
+
+        /// <summary>
+        /// A stream that fails once it would grow past its limit, as a full disk does.
+        /// </summary>
+        private sealed class FullStream : MemoryStream
+        {
+            private readonly long _Limit;
+
+            public FullStream(long Limit) => _Limit = Limit;
+
+            public override void Write(byte[] Buffer, int Offset, int Count)
+            {
+                if (Position + Count > _Limit)
+                {
+                    throw new IOException("No space left on device");
+                }
+
+                base.Write(Buffer, Offset, Count);
+            }
+        }
+
+        [Fact]
+        public void Write_StreamThatFailsPartway_CompletesWithException()
+        {
+            var Document = CreateDocument();
+            byte[] Bytes = Write(Document, out _);
+            var Writer = LanlaZa.Factories.Writer.Get<IDocument, Stream>();
+            var Written = new Events<Stream>(Writer);
+
+            Writer.Write(Document, new FullStream(Bytes.Length / 2));
+
+            Assert.Equal(EventType.Exception, Written.Type);
+            Assert.NotNull(Written.Exception);
+        }
     }
 }

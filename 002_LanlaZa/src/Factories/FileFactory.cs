@@ -89,11 +89,13 @@ namespace LanlaZa.Factories
         /// </summary>
         public static IPersistentFile OpenFile([NotNull] string FilePath)
         {
-            IPersistentFile Result = new IO.File(new Uri(Path.GetFullPath(FilePath)));
-            if (!Result.Exists)
-                throw new FileNotFoundException($"{Result.FilePath}");
+            // Checked before the handle is built, because the file's watcher needs its directory
+            // to exist.
+            Uri FileUri = new Uri(Path.GetFullPath(FilePath));
+            if (!System.IO.File.Exists(FileUri.LocalPath))
+                throw new FileNotFoundException($"{FileUri}");
 
-            return Result;
+            return new IO.File(FileUri);
         }
         public static IPersistentFile OpenFile(
             [NotNull] string DirectoryPath,

@@ -103,7 +103,9 @@ namespace LanlaZa.IO {
     }
     private void _Append(ReadOnlySpan<byte> Content) {
       lock(_WriteLock) {
-        // Reading Length forces the file info to load before the stream is opened.
+        // The file info is refreshed, as the watcher updates it only later; reading Length then
+        // fails on a file that is gone, before the stream is opened.
+        _FileInfo.Refresh();
         _ = _FileInfo.Length;
         using FileStream WriteStream = _FileInfo.OpenWrite();
         WriteStream.Seek(0, SeekOrigin.End);
@@ -115,7 +117,7 @@ namespace LanlaZa.IO {
       lock(_WriteLock) {
         using FileStream WriteStream = _FileInfo.OpenWrite();
         // With Length 10 and Offset 16, six zero bytes are written before the content lands at 16.
-        if(Offset > _FileInfo.Length) _PaddFileContent(WriteStream, Offset, _FileInfo.Length);
+        if(Offset > WriteStream.Length) _PaddFileContent(WriteStream, Offset, WriteStream.Length);
         WriteStream.Seek(Offset, SeekOrigin.Begin);
         WriteStream.Write(Content);
         WriteStream.Flush();

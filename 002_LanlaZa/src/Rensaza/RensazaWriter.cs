@@ -430,8 +430,17 @@ namespace LanlaZa.Rensaza
                     // write - wait for completion
                     _WriteComponents(Target, Waiter);
                     // All queued writes must finish before finalising, because their markers fill
-                    // in the map and they extend the stream.
-                    Waiter.Wait();
+                    // in the map and they extend the stream; their failures are recorded, not thrown.
+                    try
+                    {
+                        Waiter.Wait();
+                    }
+                    catch (Exception x)
+                    {
+                        _Exceptions.Enqueue(new IOException(
+                            ThrowHelper.GetMessage(ExceptionMessageTemplate.AnExceptionWasThrownFromMethod,
+                            nameof(_WriteComponents)), x));
+                    }
                     _IncrementProgress(0.01f);
                     try
                     {
