@@ -25,13 +25,10 @@ namespace RensazaGLTF.Version2.Interop.Models
         private readonly List<AssetContainerBufferView> _BufferViews = new List<AssetContainerBufferView>();
         private readonly List<AssetContainerBuffer> _Buffers = new List<AssetContainerBuffer>();
 
-        internal AssetContainer(string Generator, string Name)
+        internal AssetContainer(string Generator)
         {
-            this.Name = Name;
             Asset = new Asset(null, Generator, GLTFVersion.Version2);
         }
-
-        public string Name { get; }
 
         public IAsset Asset { get; }
 
