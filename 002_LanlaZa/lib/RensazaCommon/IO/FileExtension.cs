@@ -7,9 +7,6 @@ namespace RensazaCommon.IO
     {
         public FileExtension(T Extension)
         {
-            Value = Extension;
         }
-
-        public T Value { get; }
     }
 }

@@ -10,7 +10,6 @@ namespace RensazaCommon.IO.Interfaces
     /// <typeparam name="T">The type of the extension's value.</typeparam>
     public interface IFileExtension<T>
     {
-        T Value { get; }
     }
 
     /// <summary>
@@ -18,8 +17,6 @@ namespace RensazaCommon.IO.Interfaces
     /// </summary>
     public interface IReadOnlyFile
     {
-        IFileExtension<string> Extension { get; }
-
         /// <summary>
         /// Gets the name of the file without its extension.
         /// </summary>
@@ -59,8 +56,6 @@ namespace RensazaCommon.IO.Interfaces
     /// </summary>
     public interface IFileSegment : IEnumerable<byte>, ISectionMarker<int>
     {
-        IReadOnlyFile Source { get; }
-
         ReadOnlySpan<byte> Content { get; }
     }
 }
