@@ -33,9 +33,8 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
 
     private static Byte _GetFixedSegmentByteLength()
     {
-      // 25 bytes for the base colour (room for a scaled colour; an unscaled one takes 17 and is
-      // followed by 8 zero bytes) plus 4 + 4 for the two factors gives a 33-byte fixed segment.
-      return (Byte)(IColourTranscoder._ScaledByteLength +
+      // 25 bytes for the base colour plus 4 + 4 for the two factors gives a 33-byte fixed segment.
+      return (Byte)(25 +
                     SingleTranscoder._EvalBytesToWrite() * 2); // MetallicFactor & RoughnessFactor
     }
 
