@@ -3,7 +3,6 @@ using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using RensazaCommon.Utilities;
 using RensazaGLTF.Version2.Interop.Interfaces;
 using RensazaGLTF.Version2.Specification.Enums;
 using RensazaGLTF.Version2.Specification.Interfaces;
@@ -63,7 +62,7 @@ namespace RensazaGLTF.Version2.Interop.Models
 
         public IAssetContainerPrimitive WithMaterial(IMaterial Material)
         {
-            var Result = _Container._AddMaterial(ThrowHelper.AssertArgumentNotNull(Material, null, nameof(Material)));
+            var Result = _Container._AddMaterial(Material);
             lock (_Container._Lock)
             {
                 _Material = Result;
@@ -74,7 +73,7 @@ namespace RensazaGLTF.Version2.Interop.Models
 
         public IAssetContainerPrimitive WithIndices(IEnumerable<uint> Indices)
         {
-            uint[] Values = ThrowHelper.AssertArgumentNotNull(Indices, null, nameof(Indices)).ToArray();
+            uint[] Values = Indices.ToArray();
             if (Values.Length > 0)
             {
                 var Accessor = _Container._AddData(_ToLittleEndianBytes(Values.AsSpan()), BufferViewTarget.ELEMENT_ARRAY_BUFFER, ComponentType.UNSIGNED_INT, AccessorType.SCALAR, (uint)Values.Length, null, null);
@@ -89,7 +88,7 @@ namespace RensazaGLTF.Version2.Interop.Models
 
         public IAssetContainerPrimitive WithVertices(IReadOnlyCollection<(float X, float Y, float Z)> Positions)
         {
-            if (ThrowHelper.AssertArgumentNotNull(Positions, null, nameof(Positions)).Count > 0)
+            if (Positions.Count > 0)
             {
                 float[] Values = _ToArray(Positions);
                 var Min = new float[] { float.MaxValue, float.MaxValue, float.MaxValue };
@@ -108,30 +107,12 @@ namespace RensazaGLTF.Version2.Interop.Models
 
         public IAssetContainerPrimitive WithNormals(IReadOnlyCollection<(float X, float Y, float Z)> Normals)
         {
-            // A count that differs from the positions' is refused before enumerating, because a source
-            // that counts only some of its elements may fail on the others.
-            if (ThrowHelper.AssertArgumentNotNull(Normals, null, nameof(Normals)).Count > 0 && _HasPositionCount((uint)Normals.Count))
+            if (Normals.Count > 0)
             {
-                float[] Values = _ToArray(Normals);
-                if (_HasPositionCount((uint)Values.Length / 3u))
-                {
-                    _SetAttribute(_NormalKey, Values, null, null);
-                }
+                _SetAttribute(_NormalKey, _ToArray(Normals), null, null);
             }
 
             return this;
-        }
-
-        /// <summary>
-        /// Tells whether <paramref name="Count"/> equals the count of the positions stored, or no positions are stored.
-        /// </summary>
-        private bool _HasPositionCount(uint Count)
-        {
-            lock (_Container._Lock)
-            {
-                var Positions = _Attributes.FirstOrDefault(x => x.Key == _PositionKey);
-                return Positions is null || Positions.Value.Count == Count;
-            }
         }
 
         /// <summary>
