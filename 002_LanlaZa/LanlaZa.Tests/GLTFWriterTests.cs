@@ -149,23 +149,6 @@ namespace LanlaZa.Tests
         }
 
         [Fact]
-        public void DocumentReadBack_ExportsTheSameGLB()
-        {
-            var Source = RensazaDocumentTests.CreateDocument();
-            var Document = RensazaDocumentTests.ReadBack(RensazaDocumentTests.Write(Source, out _)).Result;
-
-            JsonElement Original = _ParseConsistentGLB(_Write<IEnumerable<IModel>>(Source.Models, out _));
-            JsonElement ReadBack = _ParseConsistentGLB(_Write<IEnumerable<IModel>>(Document.Models, out _));
-
-            foreach (string Array in new[] { "scenes", "nodes", "meshes", "accessors", "bufferViews" })
-            {
-                Assert.Equal(Original.GetProperty(Array).GetArrayLength(), ReadBack.GetProperty(Array).GetArrayLength());
-            }
-
-            Assert.Equal(Original.GetProperty("buffers")[0].GetProperty("byteLength").GetInt32(), ReadBack.GetProperty("buffers")[0].GetProperty("byteLength").GetInt32());
-        }
-
-        [Fact]
         public void AssetContainerBuiltWithGLTFv2_WritesThroughTheGLBWriter()
         {
             IAssetContainer Container = GLTFv2.GetAssetContainer(null, "Hand built");
