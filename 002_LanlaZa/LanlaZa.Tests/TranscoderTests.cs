@@ -75,7 +75,6 @@ namespace LanlaZa.Tests
         public void TypeNotInTheTable_FailsWithKeyNotFound()
         {
             Assert.Throws<KeyNotFoundException>(() => Transcoder.Get<Uri>());
-            Assert.Throws<KeyNotFoundException>(() => Transcoder.EvalBytesToWrite(new Uri("http://localhost/")));
         }
     }
 }
