@@ -3,11 +3,8 @@
 // command for that document type, then unloads the add-in.
 // Usage: dotnet run --project stubs/SolidWorks/Host -- <model.json>   (under xvfb-run -a without a display)
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
+using LorviVia.BIMReview.SolidWorks2024Addin;
 using SolidWorks.Interop.sldworks;
 using SolidWorks.Interop.swconst;
 using SolidWorks.Interop.swpublished;
@@ -30,8 +27,10 @@ namespace SolidWorks.Host
                 IModelDoc2 document = ModelLoader.Load(Args[0]);
                 int documentType = (int)(document is IAssemblyDoc ? swDocumentTypes_e.swDocASSEMBLY : swDocumentTypes_e.swDocPART);
 
-                Type addinType = FindAddin();
-                var addin = (ISwAddin)Activator.CreateInstance(addinType);
+                // SolidWorks creates the registered add-in class; the host references the add-in
+                // project and creates it directly.
+                ISwAddin addin = new BIMReviewAddin();
+                Type addinType = addin.GetType();
                 var swApp = new SldWorksApp();
                 const int cookie = 1;
                 if (!addin.ConnectToSW(swApp, cookie))
@@ -52,37 +51,6 @@ namespace SolidWorks.Host
                 Console.Error.WriteLine($"SolidWorks.Host: {ex}");
                 return 1;
             }
-        }
-
-        // SolidWorks creates a registered add-in by its COM class: a public, COM-visible class with
-        // a fixed Guid that implements ISwAddin. Here it is looked for among the assemblies beside
-        // the host.
-        private static Type FindAddin()
-        {
-            var found = new List<Type>();
-            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
-            {
-                string name = Path.GetFileNameWithoutExtension(file);
-                if (name.StartsWith("System.") || name.StartsWith("Microsoft.") || name == typeof(ISwAddin).Assembly.GetName().Name)
-                    continue;
-
-                Type[] types;
-                try
-                {
-                    types = Assembly.Load(AssemblyName.GetAssemblyName(file)).GetExportedTypes();
-                }
-                catch (Exception ex) when (ex is BadImageFormatException || ex is FileLoadException || ex is FileNotFoundException || ex is ReflectionTypeLoadException)
-                {
-                    continue;
-                }
-
-                found.AddRange(types.Where(t => t.IsClass && !t.IsAbstract && typeof(ISwAddin).IsAssignableFrom(t)
-                    && t.GetCustomAttribute<ComVisibleAttribute>()?.Value == true && t.IsDefined(typeof(GuidAttribute), false)));
-            }
-
-            if (found.Count != 1)
-                throw new InvalidOperationException($"Expected one COM-visible ISwAddin class with a Guid beside the host, found {found.Count}: {string.Join(", ", found.Select(t => t.FullName))}.");
-            return found[0];
         }
     }
 }
