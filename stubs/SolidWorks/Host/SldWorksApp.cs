@@ -12,13 +12,11 @@ namespace SolidWorks.Host
     /// <summary>A menu item an add-in added with AddMenuItem5.</summary>
     public sealed class AddinMenuItem
     {
-        internal AddinMenuItem(int DocumentType, string Text, string Callback, string EnableMethod, string Hint)
+        internal AddinMenuItem(int DocumentType, string Text, string Callback)
         {
             this.DocumentType = DocumentType;
             this.Text = Text;
             this.Callback = Callback;
-            this.EnableMethod = EnableMethod;
-            this.Hint = Hint;
         }
 
         /// <summary>The swDocumentTypes_e value: 1 part, 2 assembly.</summary>
@@ -29,12 +27,6 @@ namespace SolidWorks.Host
 
         /// <summary>The name of the public method called on the callback object.</summary>
         public string Callback { get; }
-
-        /// <summary>The name of the method that tells whether the item is enabled, or "".</summary>
-        public string EnableMethod { get; }
-
-        /// <summary>The status-bar hint.</summary>
-        public string Hint { get; }
     }
 
     /// <summary>The SolidWorks application (ISldWorks) as seen by an add-in.</summary>
@@ -59,7 +51,7 @@ namespace SolidWorks.Host
 
         public int AddMenuItem5(int DocumentType, int Cookie, string MenuItem, int Position, string MenuCallback, string MenuEnableMethod, string HintString, object ImageList)
         {
-            _MenuItems.Add(new AddinMenuItem(DocumentType, MenuItem, MenuCallback, MenuEnableMethod ?? "", HintString));
+            _MenuItems.Add(new AddinMenuItem(DocumentType, MenuItem, MenuCallback));
             return _MenuItems.Count;
         }
 
@@ -70,34 +62,25 @@ namespace SolidWorks.Host
         }
 
         /// <summary>
-        /// Runs a menu item as SolidWorks does: calls its enable method, if any, and then its
-        /// callback, both by name on the callback object. Exceptions from the callback pass through.
+        /// Runs a menu item as SolidWorks does: calls its callback by name on the callback object.
+        /// Exceptions from the callback pass through.
         /// </summary>
         /// <param name="Item">The menu item.</param>
-        /// <exception cref="InvalidOperationException">No callback object, the method is missing, or the item is disabled.</exception>
+        /// <exception cref="InvalidOperationException">No callback object, or the method is missing.</exception>
         public void RunCommand(AddinMenuItem Item)
         {
             if (CallbackObject == null)
                 throw new InvalidOperationException("The add-in did not call SetAddinCallbackInfo2.");
 
-            if (Item.EnableMethod != "" && Convert.ToInt32(Call(Item.EnableMethod)) == 0)
-                throw new InvalidOperationException($"The menu item '{Item.Text}' is disabled.");
-
-            Call(Item.Callback);
-        }
-
-        private object Call(string MethodName)
-        {
-            MethodInfo method = CallbackObject.GetType().GetMethod(MethodName, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null)
-                ?? throw new InvalidOperationException($"{CallbackObject.GetType().FullName} has no public method {MethodName}().");
+            MethodInfo method = CallbackObject.GetType().GetMethod(Item.Callback, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null)
+                ?? throw new InvalidOperationException($"{CallbackObject.GetType().FullName} has no public method {Item.Callback}().");
             try
             {
-                return method.Invoke(CallbackObject, null);
+                method.Invoke(CallbackObject, null);
             }
             catch (TargetInvocationException ex)
             {
                 ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                throw;
             }
         }
     }
