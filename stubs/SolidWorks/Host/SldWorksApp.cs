@@ -1,7 +1,6 @@
 // Stand-in for SolidWorks (host): the application object an add-in receives in ConnectToSW. It
 // keeps the callback object and the menu items the add-in adds, and runs a menu item's callback
 // by name, as SolidWorks does through IDispatch.
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -66,17 +65,11 @@ namespace SolidWorks.Host
         /// Exceptions from the callback pass through.
         /// </summary>
         /// <param name="Item">The menu item.</param>
-        /// <exception cref="InvalidOperationException">No callback object, or the method is missing.</exception>
         public void RunCommand(AddinMenuItem Item)
         {
-            if (CallbackObject == null)
-                throw new InvalidOperationException("The add-in did not call SetAddinCallbackInfo2.");
-
-            MethodInfo method = CallbackObject.GetType().GetMethod(Item.Callback, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null)
-                ?? throw new InvalidOperationException($"{CallbackObject.GetType().FullName} has no public method {Item.Callback}().");
             try
             {
-                method.Invoke(CallbackObject, null);
+                CallbackObject.GetType().GetMethod(Item.Callback).Invoke(CallbackObject, null);
             }
             catch (TargetInvocationException ex)
             {
