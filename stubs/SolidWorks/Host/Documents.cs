@@ -24,7 +24,7 @@ namespace SolidWorks.Host
             _Title = Title;
             _Configuration = new SwConfiguration(this, Specific);
             _ConfigurationManager = new SwConfigurationManager(_Configuration);
-            _Extension = new SwExtension(General, _Configuration);
+            _Extension = new SwExtension(General);
         }
 
         public ConfigurationManager ConfigurationManager => _ConfigurationManager;
@@ -83,8 +83,6 @@ namespace SolidWorks.Host
 
     internal sealed class SwConfiguration : Configuration
     {
-        public const string Name = "Default";
-
         private readonly SwDocument _Document;
         private SwComponent _Root;
 
@@ -103,18 +101,16 @@ namespace SolidWorks.Host
     internal sealed class SwExtension : ModelDocExtension, ICustomPropertyManagerIndexer
     {
         private readonly SwPropertyManager _General;
-        private readonly SwConfiguration _Configuration;
 
-        public SwExtension(SwPropertyManager General, SwConfiguration Configuration)
+        public SwExtension(SwPropertyManager General)
         {
             _General = General;
-            _Configuration = Configuration;
         }
 
         public ICustomPropertyManagerIndexer CustomPropertyManager => this;
 
-        public CustomPropertyManager this[string ConfigName] =>
-            ConfigName == "" ? _General : ConfigName == SwConfiguration.Name ? _Configuration.CustomPropertyManager : null;
+        // The add-in asks only for "", the document-level properties.
+        public CustomPropertyManager this[string ConfigName] => _General;
 
         public dynamic GetPersistReference3(object DispObj) =>
             DispObj is SwBody body ? Encoding.UTF8.GetBytes(body.PersistId) : null;

@@ -12,7 +12,7 @@
 //                                          shininess, transparency, emission (0..1, -1 = unset);
 //                                          all -1 when left out
 //   "properties": [ PROPERTY, ... ],       general custom properties (configuration "")
-//   "configurationProperties": [ ... ],    those of the active configuration, "Default"
+//   "configurationProperties": [ ... ],    those of the active configuration
 //   "bodies": [ BODY, ... ],               solid bodies outside any cut list
 //   "cutLists": [ { "name": "Cut-List-Item1", "properties": [ ... ], "bodies": [ BODY, ... ] } ]
 // }
