@@ -41,7 +41,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using SolidWorks.Interop.sldworks;
 using SolidWorks.Interop.swconst;
 
@@ -53,7 +52,6 @@ namespace SolidWorks.Host
         private static readonly JsonSerializerOptions _Options = new JsonSerializerOptions
         {
             PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
-            UnmappedMemberHandling = JsonUnmappedMemberHandling.Disallow,
         };
 
         private static readonly double[] _Identity = { 1, 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0 };
@@ -61,72 +59,45 @@ namespace SolidWorks.Host
         /// <summary>Opens a part or assembly file and the files its components reference.</summary>
         /// <param name="JsonPath">The JSON file.</param>
         /// <returns>The document: a ModelDoc2 that is also an IPartDoc or an IAssemblyDoc.</returns>
-        /// <exception cref="InvalidDataException">The file does not follow the format.</exception>
         public static IModelDoc2 Load(string JsonPath)
         {
-            return Load(Path.GetFullPath(JsonPath), new Dictionary<string, SwDocument>(StringComparer.OrdinalIgnoreCase), new Stack<string>());
+            return Load(Path.GetFullPath(JsonPath), new Dictionary<string, SwDocument>(StringComparer.OrdinalIgnoreCase));
         }
 
-        private static SwDocument Load(string FullPath, Dictionary<string, SwDocument> Opened, Stack<string> Opening)
+        private static SwDocument Load(string FullPath, Dictionary<string, SwDocument> Opened)
         {
             if (Opened.TryGetValue(FullPath, out SwDocument opened))
                 return opened;
-            if (Opening.Contains(FullPath, StringComparer.OrdinalIgnoreCase))
-                throw new InvalidDataException($"{FullPath} places itself through its components.");
 
-            Opening.Push(FullPath);
-            ModelFile file;
-            try
-            {
-                file = JsonSerializer.Deserialize<ModelFile>(File.ReadAllText(FullPath), _Options)
-                    ?? throw new InvalidDataException("The file holds null.");
-            }
-            catch (JsonException ex)
-            {
-                throw new InvalidDataException($"{FullPath}: {ex.Message}", ex);
-            }
-
+            ModelFile file = JsonSerializer.Deserialize<ModelFile>(File.ReadAllText(FullPath), _Options);
             string title = file.Title ?? Path.GetFileNameWithoutExtension(FullPath);
-            SwPropertyManager general = Properties(file.Properties, FullPath);
-            SwPropertyManager specific = Properties(file.ConfigurationProperties, FullPath);
+            SwPropertyManager general = Properties(file.Properties);
+            SwPropertyManager specific = Properties(file.ConfigurationProperties);
 
             SwDocument document;
             if (file.Type == "part")
             {
-                if (file.Components != null)
-                    throw new InvalidDataException($"{FullPath}: a part has no components.");
-
-                document = new SwPartDocument(title, general, specific, RenderColour(file.RenderColour, FullPath),
-                    Check(file.MaterialValues, 9, "materialValues", FullPath), BodyFolderFeature(file, title, FullPath));
-            }
-            else if (file.Type == "assembly")
-            {
-                if (file.Bodies != null || file.CutLists != null || file.RenderColour != null || file.MaterialValues != null)
-                    throw new InvalidDataException($"{FullPath}: an assembly has only title, properties and components.");
-
-                string folder = Path.GetDirectoryName(FullPath);
-                var components = (file.Components ?? new List<ComponentEntry>())
-                    .Select(c => (Load(Path.GetFullPath(Path.Combine(folder, c.File ?? throw new InvalidDataException($"{FullPath}: a component has no file."))), Opened, Opening),
-                        Check(c.Transform, 16, "transform", FullPath) ?? (double[])_Identity.Clone()))
-                    .ToList();
-                document = new SwAssemblyDocument(title, general, specific, components);
+                document = new SwPartDocument(title, general, specific, RenderColour(file.RenderColour), file.MaterialValues, BodyFolderFeature(file, title));
             }
             else
             {
-                throw new InvalidDataException($"{FullPath}: type must be \"part\" or \"assembly\", not \"{file.Type}\".");
+                string folder = Path.GetDirectoryName(FullPath);
+                var components = (file.Components ?? new List<ComponentEntry>())
+                    .Select(c => (Load(Path.GetFullPath(Path.Combine(folder, c.File)), Opened), c.Transform ?? (double[])_Identity.Clone()))
+                    .ToList();
+                document = new SwAssemblyDocument(title, general, specific, components);
             }
 
-            Opening.Pop();
             Opened.Add(FullPath, document);
             return document;
         }
 
-        private static SwFeature BodyFolderFeature(ModelFile File, string Title, string FullPath)
+        private static SwFeature BodyFolderFeature(ModelFile File, string Title)
         {
             var allBodies = new List<SwBody>();
             List<SwBody> Bodies(List<BodyEntry> Entries) => (Entries ?? new List<BodyEntry>()).Select(b =>
             {
-                var body = new SwBody($"{Title}/{b.Name ?? "Body" + (allBodies.Count + 1)}", Triangles(b.Triangles, FullPath));
+                var body = new SwBody($"{Title}/{b.Name ?? "Body" + (allBodies.Count + 1)}", Triangles(b.Triangles));
                 allBodies.Add(body);
                 return body;
             }).ToList();
@@ -136,7 +107,7 @@ namespace SolidWorks.Host
             SwFeature first = null, last = null;
             foreach (CutListEntry cutList in File.CutLists ?? new List<CutListEntry>())
             {
-                var feature = new SwFeature("CutListFolder", new SwBodyFolder(Bodies(cutList.Bodies)), Properties(cutList.Properties, FullPath));
+                var feature = new SwFeature("CutListFolder", new SwBodyFolder(Bodies(cutList.Bodies)), Properties(cutList.Properties));
                 if (last == null)
                     first = feature;
                 else
@@ -147,44 +118,26 @@ namespace SolidWorks.Host
             return new SwFeature("SolidBodyFolder", new SwBodyFolder(allBodies), new SwPropertyManager(new SwProperty[0])) { FirstSubFeature = first };
         }
 
-        private static float[] Triangles(List<double[]> Triangles, string FullPath)
+        private static float[] Triangles(List<double[]> Triangles)
         {
-            var values = new List<float>();
-            foreach (double[] triangle in Triangles ?? new List<double[]>())
-                values.AddRange(Check(triangle, 9, "triangle", FullPath)?.Select(v => (float)v) ?? throw new InvalidDataException($"{FullPath}: a triangle is null."));
-            return values.ToArray();
+            return (Triangles ?? new List<double[]>()).SelectMany(t => t).Select(v => (float)v).ToArray();
         }
 
-        private static SwPropertyManager Properties(List<PropertyEntry> Entries, string FullPath)
+        private static SwPropertyManager Properties(List<PropertyEntry> Entries)
         {
             var properties = new List<SwProperty>();
             foreach (PropertyEntry entry in Entries ?? new List<PropertyEntry>())
             {
-                if (string.IsNullOrEmpty(entry.Name) || properties.Any(p => p.Name == entry.Name))
-                    throw new InvalidDataException($"{FullPath}: a property has no name or a repeated one, \"{entry.Name}\".");
-                if (!Enum.TryParse("swCustomInfo" + (entry.Type ?? "Text"), out swCustomInfoType_e type) || !Enum.IsDefined(typeof(swCustomInfoType_e), type))
-                    throw new InvalidDataException($"{FullPath}: property {entry.Name} has an unknown type \"{entry.Type}\".");
-
+                var type = (swCustomInfoType_e)Enum.Parse(typeof(swCustomInfoType_e), "swCustomInfo" + (entry.Type ?? "Text"));
                 string value = entry.Value ?? "";
                 properties.Add(new SwProperty(entry.Name, type, value, entry.Resolved ?? value));
             }
             return new SwPropertyManager(properties);
         }
 
-        private static int? RenderColour(int[] Rgb, string FullPath)
+        private static int? RenderColour(int[] Rgb)
         {
-            if (Check(Rgb, 3, "renderColour", FullPath) == null)
-                return null;
-            if (Rgb.Any(c => c < 0 || c > 255))
-                throw new InvalidDataException($"{FullPath}: renderColour values must be 0 to 255.");
-            return Rgb[0] | Rgb[1] << 8 | Rgb[2] << 16;
-        }
-
-        private static T[] Check<T>(T[] Values, int Length, string Name, string FullPath)
-        {
-            if (Values != null && Values.Length != Length)
-                throw new InvalidDataException($"{FullPath}: {Name} needs {Length} values, not {Values.Length}.");
-            return Values;
+            return Rgb == null ? (int?)null : Rgb[0] | Rgb[1] << 8 | Rgb[2] << 16;
         }
 
         private sealed class ModelFile
