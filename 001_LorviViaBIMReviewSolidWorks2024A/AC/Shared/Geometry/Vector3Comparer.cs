@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace AC.Shared.Geometry
@@ -14,12 +13,8 @@ namespace AC.Shared.Geometry
 
         /// <summary>Creates a comparer with the given tolerance, in the units of the vectors compared.</summary>
         /// <param name="Tolerance">The largest distance at which two vectors count as equal; zero or more.</param>
-        /// <exception cref="ArgumentOutOfRangeException"><paramref name="Tolerance"/> is negative or not a number.</exception>
         public Vector3Comparer(double Tolerance)
         {
-            if (!(Tolerance >= 0.0))
-                throw new ArgumentOutOfRangeException(nameof(Tolerance), Tolerance, "The tolerance must be zero or more.");
-
             _Tolerance = Tolerance;
         }
 
