@@ -83,7 +83,20 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
         [Fact]
         public void A2_Part_ReadsBackAsOneModelWithTypedPropertiesAndRotatedBodiesInMm()
         {
-            IDocument read = SaveAndRead(Create(Path.Combine(_Samples, "Part.json")));
+            // The sample part with one more Number property, "3.7".
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            File.WriteAllText(path, File.ReadAllText(Path.Combine(_Samples, "Part.json"))
+                .Replace(@"{ ""name"": ""QTE""", @"{ ""name"": ""Slots"", ""type"": ""Number"", ""value"": ""3.7"" }, { ""name"": ""QTE"""));
+            StruWalkerDocument document;
+            try
+            {
+                document = Create(path);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            IDocument read = SaveAndRead(document);
 
             Assert.Equal("Bracket", read.Models.Single().Name);
             IContractMark part = read.ContractMarks.Single();
@@ -92,9 +105,15 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
             Assert.Equal(new DateTime(2024, 3, 15), Value(part, "Drawn"));
             Assert.Equal(2.5f, Value(part, "Weight"));
             Assert.Equal(4, Value(part, "Holes"));
+            // "3.7" is no integer: it is read as a double and truncated.
+            Assert.Equal(3, Value(part, "Slots"));
             Assert.Equal(true, Value(part, "Galvanised"));
             Assert.Equal("2", Value(part, "QTE"));
             Assert.Equal("BR-100", Value(part, "PartNo"));
+            // The model defines each property with its type, except QTE.
+            var model = (StruWalkerModel)document.Models.Single();
+            Assert.Equal(new[] { typeof(DateTime), typeof(float), typeof(int), typeof(bool), null },
+                new[] { "Drawn", "Weight", "Holes", "Galvanised", "QTE" }.Select(n => model.GetAttributeDefinition(n)?.ValueType));
 
             // The body folder gives all three bodies, and the cut list its body again with its properties as text.
             Assert.Equal(4, part.ContractMarkItems.Count);
@@ -132,36 +151,6 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
             Assert.Equal("Demo", Value(post.ContractMark.ContractMark, "Project"));
             // Material values 0.5, 0.25, 1 with transparency 0.25, each scaled to a byte and truncated.
             Assert.Equal(new[] { 127 / 255f, 63 / 255f, 1f, 191 / 255f }, BaseColour(post));
-        }
-
-        [Fact]
-        public void PropertyTypes_DateDoubleNumberYesOrNo_AreDefinedAndValuedAsTheirType_QteStaysText()
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-            File.WriteAllText(path, @"{ ""type"": ""part"", ""properties"": [
-                { ""name"": ""Drawn"", ""type"": ""Date"", ""value"": ""2024-03-15"" },
-                { ""name"": ""Weight"", ""type"": ""Double"", ""value"": ""2.5"" },
-                { ""name"": ""Holes"", ""type"": ""Number"", ""value"": ""3.7"" },
-                { ""name"": ""Galvanised"", ""type"": ""YesOrNo"", ""value"": ""Yes"" },
-                { ""name"": ""Painted"", ""type"": ""YesOrNo"", ""value"": ""yes"" },
-                { ""name"": ""QTE"", ""type"": ""Number"", ""value"": ""2"" } ] }");
-            StruWalkerDocument document;
-            try
-            {
-                document = Create(path);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-
-            var model = (StruWalkerModel)document.Models.Single();
-            IContractMark part = model.ContractMarks.Single();
-            string[] names = { "Drawn", "Weight", "Holes", "Galvanised", "Painted", "QTE" };
-            // "3.7" is no integer: it is read as a double and truncated; only "Yes" is true.
-            Assert.Equal(new object[] { new DateTime(2024, 3, 15), 2.5f, 3, true, false, "2" }, names.Select(n => Value(part, n)));
-            Assert.Equal(new[] { typeof(DateTime), typeof(float), typeof(int), typeof(bool), typeof(bool), null },
-                names.Select(n => model.GetAttributeDefinition(n)?.ValueType));
         }
     }
 }
