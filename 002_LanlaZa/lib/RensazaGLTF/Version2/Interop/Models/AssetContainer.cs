@@ -20,7 +20,6 @@ namespace RensazaGLTF.Version2.Interop.Models
         private readonly List<IAssetContainerNode> _Nodes = new List<IAssetContainerNode>();
         private readonly List<IAssetContainerMesh> _Meshes = new List<IAssetContainerMesh>();
         private readonly List<IAssetContainerMaterial> _Materials = new List<IAssetContainerMaterial>();
-        private readonly Dictionary<IMaterial, IAssetContainerMaterial> _MaterialsByValue = new Dictionary<IMaterial, IAssetContainerMaterial>(MaterialEqualityComparer._Instance);
         private readonly List<IAccessor> _Accessors = new List<IAccessor>();
         private readonly List<AssetContainerBufferView> _BufferViews = new List<AssetContainerBufferView>();
         private readonly List<AssetContainerBuffer> _Buffers = new List<AssetContainerBuffer>();
@@ -122,19 +121,14 @@ namespace RensazaGLTF.Version2.Interop.Models
         }
 
         /// <summary>
-        /// Gets the material of the container equal to <paramref name="Material"/>, adding one with the next index when there is none.
+        /// Adds <paramref name="Material"/> to the container with the next index.
         /// </summary>
         internal IAssetContainerMaterial _AddMaterial(IMaterial Material)
         {
             lock (_Lock)
             {
-                if (!_MaterialsByValue.TryGetValue(Material, out var Result))
-                {
-                    Result = new AssetContainerMaterial(_Materials.Count, Material);
-                    _Materials.Add(Result);
-                    _MaterialsByValue.Add(Result, Result);
-                }
-
+                var Result = new AssetContainerMaterial(_Materials.Count, Material);
+                _Materials.Add(Result);
                 return Result;
             }
         }
