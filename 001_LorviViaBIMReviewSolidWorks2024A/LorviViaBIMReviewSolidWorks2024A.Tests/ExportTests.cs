@@ -17,14 +17,15 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
     {
         private static readonly string _Samples = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples");
 
-        // Walks a document with the add-in's exporter. A failing walk would wait in the exporter's
-        // message box, so the walk runs aside and a walk that does not end counts as a failure.
+        // Walks a document with the add-in's exporter, in a culture whose decimal separator is a
+        // comma. A failing walk would wait in the exporter's message box, so the walk runs aside
+        // and a walk that does not end counts as a failure.
         private static StruWalkerDocument Create(string JsonPath)
         {
             IModelDoc2 document = ModelLoader.Load(JsonPath);
             var walk = Task.Run(() =>
             {
-                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
                 return new ModelExporter().CreateDocument(document);
             });
             Assert.True(walk.Wait(60000), "CreateDocument failed and showed a message box.");
@@ -83,10 +84,11 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
         [Fact]
         public void A2_Part_ReadsBackAsOneModelWithTypedPropertiesAndRotatedBodiesInMm()
         {
-            // The sample part with one more Number property, "3.7".
+            // The sample part with one more Number property, "3.7", and an empty Double and Number.
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
             File.WriteAllText(path, File.ReadAllText(Path.Combine(_Samples, "Part.json"))
-                .Replace(@"{ ""name"": ""QTE""", @"{ ""name"": ""Slots"", ""type"": ""Number"", ""value"": ""3.7"" }, { ""name"": ""QTE"""));
+                .Replace(@"{ ""name"": ""QTE""", @"{ ""name"": ""Slots"", ""type"": ""Number"", ""value"": ""3.7"" }, { ""name"": ""Thickness"", ""type"": ""Double"", ""value"": """" }, "
+                    + @"{ ""name"": ""Bolts"", ""type"": ""Number"", ""value"": """" }, { ""name"": ""QTE"""));
             StruWalkerDocument document;
             try
             {
@@ -107,16 +109,19 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
             Assert.Equal(4, Value(part, "Holes"));
             // "3.7" is no integer: it is read as a double and truncated.
             Assert.Equal(3, Value(part, "Slots"));
+            // Empty numbers give 0.
+            Assert.Equal(0f, Value(part, "Thickness"));
+            Assert.Equal(0, Value(part, "Bolts"));
             Assert.Equal(true, Value(part, "Galvanised"));
             Assert.Equal("2", Value(part, "QTE"));
             Assert.Equal("BR-100", Value(part, "PartNo"));
-            // The model defines each property with its type, except QTE.
+            // The model defines each property with its type, and QTE as text.
             var model = (StruWalkerModel)document.Models.Single();
-            Assert.Equal(new[] { typeof(DateTime), typeof(float), typeof(int), typeof(bool), null },
+            Assert.Equal(new[] { typeof(DateTime), typeof(float), typeof(int), typeof(bool), typeof(string) },
                 new[] { "Drawn", "Weight", "Holes", "Galvanised", "QTE" }.Select(n => model.GetAttributeDefinition(n)?.ValueType));
 
-            // The body folder gives all three bodies, and the cut list its body again with its properties as text.
-            Assert.Equal(4, part.ContractMarkItems.Count);
+            // The body folder gives all three bodies, once each; the cut list's body takes its properties as text.
+            Assert.Equal(3, part.ContractMarkItems.Count);
             IContractMarkItem gusset = part.ContractMarkItems.Single(i => i.Attributes.Count > 0);
             Assert.Equal("50", Value(gusset, "LENGTH"));
             Assert.Equal("S355", Value(gusset, "MATERIAL"));
@@ -140,7 +145,7 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
             string Describe(IContractMark Mark) => (string)Value(Mark, Mark == frame ? "Project" : "Description");
             Assert.Equal(new[] { "Bracket, default configuration < Demo", "Post, 62.5 mm < Demo", "Post, 62.5 mm < Sub-assembly with one post", "Sub-assembly with one post < Demo" },
                 read.ContractMarks.Where(m => m != frame).Select(m => Describe(m) + " < " + Describe(m.ContractMark)).OrderBy(s => s, StringComparer.Ordinal));
-            Assert.Equal(6, read.ContractMarkItems.Count);
+            Assert.Equal(5, read.ContractMarkItems.Count);
 
             // Bracket moved 0.5 m along X; post turned X to Y and moved (0, 0.25, 0.125) m; the
             // sub-assembly's post moved (0, 0.125, 1) m; then Y up became Z up.

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
@@ -192,6 +193,10 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             // assembly in the review model.
             Assembly localparentAssembly = new Assembly(model);
 
+            // The entities made from the body folder, by their body's persist reference. A
+            // cut-list folder lists those bodies again and puts its properties on these entities.
+            var bodyEntities = new Dictionary<string, Entity>();
+
             // For each feature
             while (feature != null)
             {
@@ -219,6 +224,7 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
 
                                 localparentAssembly.AddEntity(walkerModelEntity);
                                 model.AddEntity(walkerModelEntity);
+                                bodyEntities[Convert.ToBase64String(_modelDocExt.GetPersistReference3(body))] = walkerModelEntity;
                             }
                         }
                     }
@@ -268,19 +274,23 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
 
                                 byte[] persistReference = _modelDocExt.GetPersistReference3(body);
 
-                                FacetedSolid solid = CreateFacetedFromIFace2TessTris(new IBody2[1] { body });
+                                // A body that the body folder gave already keeps its entity.
+                                if (!bodyEntities.TryGetValue(Convert.ToBase64String(persistReference), out Entity walkerModelEntity))
+                                {
+                                    FacetedSolid solid = CreateFacetedFromIFace2TessTris(new IBody2[1] { body });
 
-                                Body struWalkerBody = new Body(model, solid);
-                                Entity walkerModelEntity = new Entity(model, struWalkerBody, transform, colour);
+                                    Body struWalkerBody = new Body(model, solid);
+                                    walkerModelEntity = new Entity(model, struWalkerBody, transform, colour);
+
+                                    localparentAssembly.AddEntity(walkerModelEntity);
+                                    model.AddEntity(walkerModelEntity);
+                                }
                                 foreach (var header in headers)
                                 {
                                     // Every body in the folder gets the same set of cut-list
                                     // values.
                                     walkerModelEntity.SetAttribute(header.Key, header.Value);
                                 }
-
-                                localparentAssembly.AddEntity(walkerModelEntity);
-                                model.AddEntity(walkerModelEntity);
                             }
                         }
                         // Cleared so the next sub-feature is not treated as a cut-list folder
@@ -427,6 +437,7 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             if (name == "QTE")
             {
                 attributeType = typeof(string);
+                model.AddAttributeDefinition(name, attributeType);
                 return;
             }
 
@@ -468,17 +479,22 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                     return result;
 
                 case swCustomInfoType_e.swCustomInfoDouble:
-                    // double.Parse uses the current culture and throws on empty or non-numeric
-                    // text. That ends the export in the catch of CreateDocument.
-                    return (float)double.Parse(value);
+                    // Text that the current culture cannot read, such as "2.5" where the decimal
+                    // separator is a comma, is read with the invariant culture. Empty or
+                    // non-numeric text gives 0 instead of an error.
+                    if (!double.TryParse(value, out double number))
+                        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+                    return (float)number;
 
                 case swCustomInfoType_e.swCustomInfoNumber:
                     if (Int32.TryParse(value, out var result1))
                         return result1;
 
                     // Text such as "3.7" fails the integer parse, and the double fallback
-                    // truncates it to 3.
-                    return (Int32)double.Parse(value);
+                    // truncates it to 3. Empty or non-numeric text gives 0.
+                    if (!double.TryParse(value, out double fallback))
+                        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out fallback);
+                    return (Int32)fallback;
 
                 case swCustomInfoType_e.swCustomInfoYesOrNo:
                     // Only the exact text "Yes" gives true. Any other text, including a different
