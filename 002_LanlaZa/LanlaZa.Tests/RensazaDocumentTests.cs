@@ -139,6 +139,33 @@ namespace LanlaZa.Tests
             Assert.Equal(1f, Material.PbrMetallicRoughness.RoughnessFactor);
         }
 
+        /// <summary>
+        /// A stream that gives at most a few bytes a read, as compressed and network streams do.
+        /// </summary>
+        private sealed class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] Bytes) : base(Bytes) { }
+
+            public override int Read(byte[] Buffer, int Offset, int Count) => base.Read(Buffer, Offset, Math.Min(Count, 7));
+
+            public override int Read(Span<byte> Buffer) => base.Read(Buffer.Slice(0, Math.Min(Buffer.Length, 7)));
+        }
+
+        [Fact]
+        public void Read_StreamThatGivesFewBytesAtATime_GivesTheWholeDocument()
+        {
+            var Reader = LanlaZa.Factories.Reader.Get<Stream, IDocument>();
+            var Read = new Events<IDocument>(Reader);
+
+            Reader.Read(new TrickleStream(Write(CreateDocument(), out _)));
+
+            Assert.Equal(EventType.Success, Read.Type);
+            Assert.Equal(new[] { "Beam", "Bolt", "Panel" }, Read.Result.ContractMarkItems.Select(Item => Item.Name).OrderBy(Name => Name));
+            var Panel = Read.Result.ContractMarkItems.Single(Item => Item.Name == "Panel");
+            Assert.Equal(1250.5, ValueOf(Panel, "Length"));
+            Assert.Equal(new[] { 20f, 21f, 20f }, Panel.Geometry.Mesh.DistinctVertices.Select(Vertex => Vertex.Position.X));
+        }
+
         [Fact]
         public void Read_StreamThatIsNotARensazaFile_CompletesAborted()
         {
@@ -157,6 +184,20 @@ namespace LanlaZa.Tests
 
             Assert.Equal(EventType.Aborted, Read.Type);
             Assert.NotNull(Read.Exception);
+        }
+
+        [Fact]
+        public void Write_DocumentWithoutItems_ProgressReachesOne()
+        {
+            var Document = new Document("Empty site", Guid.NewGuid());
+            var Frame = new Model("Frame", Guid.NewGuid());
+            Document.Add(Frame);
+            Frame.Add(new ContractMark("Top", Guid.NewGuid()));
+
+            Write(Document, out var Written);
+
+            Assert.Equal(EventType.Success, Written.Type);
+            Assert.Equal(1f, Written.Progress, 3);
         }
 
         [Fact]

@@ -199,8 +199,8 @@ namespace LanlaZa
 
 
             /// <summary>
-            /// A cached buffer is reused without another read; otherwise a rented buffer is cached
-            /// first and then filled from the stream.
+            /// A cached buffer is reused without another read; otherwise a rented buffer is filled
+            /// from the stream and then cached.
             /// </summary>
             private bool _TryGetCompnentData(
                 ISectionMarker<long> SectionMarker,
@@ -225,15 +225,6 @@ namespace LanlaZa
 
                     try
                     {
-                        // When another thread cached this position first, false is returned and
-                        // the freshly rented buffer is left unreturned.
-                        if (!_ComponentsData.TryAdd(
-                        SectionMarker.Position,
-                        ComponentData))
-                        {
-                            return false;
-                        }
-                        
                         // The lock keeps seek and read together so concurrent reads cannot move
                         // the stream position between them.
                         lock (_SourceLock)
@@ -241,7 +232,18 @@ namespace LanlaZa
                             _Source.Seek(SectionMarker.Position, SeekOrigin.Begin);
                             // The cast to Int32 holds because lengths above Int32.MaxValue are
                             // rejected before this point.
-                            _Source.Read(ComponentData, 0, (Int32)SectionMarker.Length);
+                            _Source.ReadExactly(ComponentData, 0, (Int32)SectionMarker.Length);
+                        }
+
+                        // Only a filled buffer is cached. When another thread cached this position
+                        // first, its buffer is used and the freshly rented one is returned.
+                        var cachedData = _ComponentsData.GetOrAdd(
+                        SectionMarker.Position,
+                        ComponentData);
+                        if (cachedData != ComponentData)
+                        {
+                            MicrosoftMemory.ReturnBuffer(ComponentData);
+                            ComponentData = cachedData;
                         }
                     }
                     catch (Exception ex)

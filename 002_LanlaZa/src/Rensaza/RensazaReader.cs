@@ -160,7 +160,7 @@ namespace LanlaZa.Rensaza
                     HeaderBuffer = NewBuffer;
                 }
                 HeaderBuffer = MicrosoftMemory.RentBuffer<byte>((int)BytesToRead);
-                Source.Read(HeaderBuffer, 0, BytesToRead);
+                Source.ReadExactly(HeaderBuffer, 0, BytesToRead);
                 // The nullable-properties flag in the first bytes decides whether a name length
                 // field follows.
                 ComponentNullableProperties NullablePropertiesFlag = _ComponentNullablsFlagTranscoder.Transcode(HeaderBuffer).Item1;
@@ -179,7 +179,7 @@ namespace LanlaZa.Rensaza
 
                     // Appends the extra bytes right after those already read, so the buffer holds
                     // one contiguous header.
-                    Source.Read(HeaderBuffer, BytesRead, BytesToRead - BytesRead);
+                    Source.ReadExactly(HeaderBuffer, BytesRead, BytesToRead - BytesRead);
                 }
 
                 // The total length comes from the header itself and is checked before it is used
@@ -196,7 +196,7 @@ namespace LanlaZa.Rensaza
 
                     // The cast to int is safe only because _AssertReadableByteLength rejects
                     // lengths above int.MaxValue.
-                    Source.Read(HeaderBuffer, BytesToRead, (int)(DocumentComponentByteLength - BytesToRead));
+                    Source.ReadExactly(HeaderBuffer, BytesToRead, (int)(DocumentComponentByteLength - BytesToRead));
                 }
 
                 IRensazaComponent DocumentComponent = Transcoder.Transcode<IRensazaComponent>(HeaderBuffer).Item1;
@@ -238,7 +238,7 @@ namespace LanlaZa.Rensaza
 
                     IByteTranscoder<IRensazaComponentMap> ComponentMaTranscoder = Transcoder.Get<IRensazaComponentMap>();
 
-                    Source.Read(ByteLengthBufferSlice);
+                    Source.ReadExactly(ByteLengthBufferSlice);
                     ulong ComponentMapByteLength = ComponentMaTranscoder.EvalBytesToRead(ByteLengthBufferSlice);
                     // For example, a length of 100 with 8 bytes already read needs at least 92
                     // bytes left in a seekable stream.
@@ -252,7 +252,7 @@ namespace LanlaZa.Rensaza
 
                         // Only the bytes after the prefix are read here, because the stream has
                         // already advanced past it.
-                        Source.Read(ComponentMapBufferSlice.Slice(ByteLengthBufferSize));
+                        Source.ReadExactly(ComponentMapBufferSlice.Slice(ByteLengthBufferSize));
 
                         (IRensazaComponentMap ComponentMapB, _) = ComponentMaTranscoder.Transcode(ComponentMapBufferSlice);
                         ComponentMap = ComponentMapB;
@@ -290,7 +290,7 @@ namespace LanlaZa.Rensaza
         {
             try
             {
-                Source.Read(FileTypeSlice);
+                Source.ReadAtLeast(FileTypeSlice, FileTypeSlice.Length, false);
 
                 if (FileTypeSlice.SequenceEqual(RensazaResources._RensazaFileTypeBytes))
                 {
@@ -308,14 +308,14 @@ namespace LanlaZa.Rensaza
             return false;
         }
         /// <summary>
-        /// Accepts files whose stored version is at least _LowestValidAssemblyVersion. A short read
-        /// is reported as an incomplete stream rather than decoded.
+        /// Accepts files whose stored version is at least _LowestValidAssemblyVersion. A stream
+        /// that ends within the field is reported as an incomplete stream rather than decoded.
         /// </summary>
         private bool _ValidateSourceAssemblyVersion(Span<byte> AssemblyVersionSlice, TStream Source)
         {
             try
             {
-                int bytesRead = Source.Read(AssemblyVersionSlice);
+                int bytesRead = Source.ReadAtLeast(AssemblyVersionSlice, AssemblyVersionSlice.Length, false);
                 if (bytesRead == AssemblyVersionSlice.Length)
                 {
                     Version SourceAssemblyVersion = VersionTranscoder._Transcode(AssemblyVersionSlice).Item1;
@@ -364,7 +364,7 @@ namespace LanlaZa.Rensaza
         {
             try
             {
-                int bytesRead = Source.Read(FileByteLengthSlice);
+                int bytesRead = Source.ReadAtLeast(FileByteLengthSlice, FileByteLengthSlice.Length, false);
                 if (bytesRead == FileByteLengthSlice.Length)
                 {
                     long ReadFileByteLength = Int64Transcoder._Transcode(FileByteLengthSlice).Item1;
@@ -465,9 +465,10 @@ namespace LanlaZa.Rensaza
                     }
                     catch (Exception ex)
                     {
-                        // A per-item failure is reported through the progress event instead of the
-                        // error queue, and does not stop the other items.
+                        // A per-item failure is queued and reported through the progress event,
+                        // and does not stop the other items.
                         KeyException = new IOException(ThrowHelper.GetMessage(ExceptionMessageTemplate.NReader, $"Load {typeof(TElement).Name} : {{{Info.ID}}}"), ex);
+                        _Exceptions.Enqueue(KeyException);
                     }
 
                     _ThreadSafeIncrementProgress(ComponentProgressWeight, Exception: KeyException);
@@ -484,9 +485,11 @@ namespace LanlaZa.Rensaza
             }
             catch (Exception OuterException)
             {
-                // If the keys cannot be popped at all, the type's whole share is still credited so
-                // that progress keeps moving.
-                _IncrementProgress(ComponentTypeWeight, Exception: new IOException(ThrowHelper.GetMessage(ExceptionMessageTemplate.NReader, "PopComponentKeys for " + typeof(TElementKey).Name), OuterException));
+                // If the keys cannot be popped at all, the failure is queued and the type's whole
+                // share is still credited so that progress keeps moving.
+                var KeysException = new IOException(ThrowHelper.GetMessage(ExceptionMessageTemplate.NReader, "PopComponentKeys for " + typeof(TElementKey).Name), OuterException);
+                _Exceptions.Enqueue(KeysException);
+                _IncrementProgress(ComponentTypeWeight, Exception: KeysException);
             }
         }
         private IDocument _Read<TSource>(TSource Source)
@@ -537,14 +540,16 @@ namespace LanlaZa.Rensaza
                             }
                             catch (Exception ex)
                             {
-                                // Credits the share the top-level marks would have had, so
-                                // progress stays consistent after a failure.
+                                // Queues the failure and credits the share the top-level marks
+                                // would have had, so progress stays consistent after a failure.
                                 float ProgressTotalWeight = InitialisedDocument.ComponentMap.TryGetSectionMarkers<IContractMark>(out IReadOnlyDictionary<Guid, ISectionMarker<long>> DocumentTLCMSectionMarkers) ? DocumentTLCMSectionMarkers.Count : 0;
+                                var MarksException = new IOException(ThrowHelper.GetMessage(ExceptionMessageTemplate.NReader, "PopComponentKeys for ContractMarkComponentKey"), ex);
+                                _Exceptions.Enqueue(MarksException);
 
                                 _IncrementProgress(
                                     (ProgressTotalWeight / (float)(InitialisedDocument.ComponentMap[_DecoratedComponentLegend].Count - _Processed))
                                     * (1f - _ProgressTotal),
-                                    Exception: new IOException(ThrowHelper.GetMessage(ExceptionMessageTemplate.NReader, "PopComponentKeys for ContractMarkComponentKey"), ex)
+                                    Exception: MarksException
                                 );
                             }
 

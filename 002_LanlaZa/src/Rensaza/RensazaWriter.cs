@@ -354,13 +354,16 @@ namespace LanlaZa.Rensaza
                 }
                 catch (Exception x)
                 {
-                    _ThreadSafeIncrementProgress(_ContractMarkItemProgressWeight, EventType.Normal, new IOException(
+                    var WriteException = new IOException(
                         ThrowHelper.GetMessage(ExceptionMessageTemplate.AnExceptionWasThrownFromMethod,
-                        $"{nameof(_WriteContractMarkItem)} {{{Component?.ID}}}"), x));
+                        $"{nameof(_WriteContractMarkItem)} {{{Component?.ID}}}"), x);
+                    _Exceptions.Enqueue(WriteException);
+                    _ThreadSafeIncrementProgress(_ContractMarkItemProgressWeight, EventType.Normal, WriteException);
                 }
             }
             else
             {
+                // _WriteDecoratedElement has queued the failure already.
                 _ThreadSafeIncrementProgress(_ContractMarkItemProgressWeight, EventType.Normal, new IOException(
                     ThrowHelper.GetMessage(ExceptionMessageTemplate.AnExceptionWasThrownFromMethod,
                     $"{nameof(_WriteContractMarkItem)} {{{Component?.ID}}}")));
@@ -393,11 +396,13 @@ namespace LanlaZa.Rensaza
             catch (Exception x)
             {
                 // On failure the whole weight is credited anyway, so the total progress still
-                // reaches its end.
-                _ThreadSafeIncrementProgress(_ComponentProgressWeight, EventType.Normal, new IOException(
+                // reaches its end, and the failure is queued.
+                var WriteException = new IOException(
                         ThrowHelper.GetMessage(ExceptionMessageTemplate.AnExceptionWasThrownFromMethod,
                         $"{nameof(_QueueBufferedWriteOperation)} for Compnent {typeof(TComponent).Name}" +
-                        $" {{{Component?.ID}}}"), x));
+                        $" {{{Component?.ID}}}"), x);
+                _Exceptions.Enqueue(WriteException);
+                _ThreadSafeIncrementProgress(_ComponentProgressWeight, EventType.Normal, WriteException);
                 return false;
             }
         }
@@ -415,6 +420,8 @@ namespace LanlaZa.Rensaza
                 _Source.Models.ForEach(x => _WriteDecoratedElement(Target, Waiter, x, new ModelComponentKey(x)));
                 _Source.ContractMarks.ForEach(x => _WriteDecoratedElement(Target, Waiter, x, new ContractMarkComponentKey(x)));
                 _Source.ContractMarkItems.ForEach(x => _WriteContractMarkItem(Target, Waiter, x, new ContractMarkItemComponentKey(x)));
+                // Without items, their share is credited here.
+                if (_Source.ContractMarkItems.Count == 0) _ThreadSafeIncrementProgress(0.4f);
             }
             // when no components, credit progress so it is accurate
             else _ThreadSafeIncrementProgress(0.8f);
