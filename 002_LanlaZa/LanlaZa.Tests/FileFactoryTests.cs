@@ -48,6 +48,11 @@ namespace LanlaZa.Tests
             var Segment = File.Slice(1, 2);
             Assert.Equal(new byte[] { 2, 3 }, Segment.Content.ToArray());
             Assert.Equal(new byte[] { 2, 3 }, Segment.ToArray());
+
+            // A file deleted meanwhile is created again by the next append.
+            System.IO.File.Delete(Path.Combine(_Directory, "sub", "data.bin"));
+            File.Append(new byte[] { 7 });
+            Assert.Equal(new byte[] { 7 }, System.IO.File.ReadAllBytes(Path.Combine(_Directory, "sub", "data.bin")));
         }
 
         [Fact]

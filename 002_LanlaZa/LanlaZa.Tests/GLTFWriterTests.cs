@@ -183,6 +183,20 @@ namespace LanlaZa.Tests
         }
 
         [Fact]
+        public void ItemWithAVertexWithoutANormal_IsWrittenWithoutNormals()
+        {
+            var Item = new ContractMarkItem("Unlit", Guid.NewGuid());
+            var Vertices = new[] { (0f, 1f), (1f, 0f), (0f, 0f) }.Select(Point => RensazaGeometry.Factories.Geometry.GetReadOnlyVertex(
+                RensazaGeometry.Factories.Geometry.GetReadOnlyCoordinate3D(Point.Item1, Point.Item2, 0f),
+                Point.Item2 > 0f ? null : RensazaGeometry.Factories.Geometry.GetReadOnlyCoordinate3D(0f, 0f, 1f))).ToArray();
+            Item.Geometry.SetMesh(RensazaGeometry.Factories.Geometry.GetReadOnlyTriangleCollection(Vertices, new uint[] { 0, 1, 2 }));
+
+            JsonElement Json = _ParseConsistentGLB(_Write<IContractMarkItem>(Item, out _));
+
+            Assert.False(Json.GetProperty("meshes")[0].GetProperty("primitives")[0].GetProperty("attributes").TryGetProperty("NORMAL", out _));
+        }
+
+        [Fact]
         public void ElementTypeTheWriterDoesNotKnow_IsRefused()
         {
             var Writer = LanlaZa.Factories.Writer.GetRensazaGLTFWriter<MemoryStream>();

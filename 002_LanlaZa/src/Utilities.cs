@@ -42,15 +42,15 @@ namespace LanlaZa
 
 			if (StripOuterObject)
 			{
-				// The character count stripped: one closing brace when compact, and newline plus
-				// brace (three) when indented.
-				Func<long> SizeofBrackets = () => JsonWriterOptions.Value.Indented ? 3 : 1;
+				// The character count stripped: one closing brace when compact, and the newline plus
+				// brace when indented; one more without a trailing comma to take the last byte.
+				Func<long> SizeofBrackets = () => (JsonWriterOptions.Value.Indented ? JsonWriterOptions.Value.NewLine.Length + 1 : 1) + (AddTrailingComma ? 0 : 1);
 
 				// Output no longer than the brackets, such as "{}", is returned unstripped.
 				if (Stream.Length > SizeofBrackets())
 				{
-					// For compact output "{"a":1}" of 7 bytes this keeps 6 bytes starting after
-					// the opening brace.
+					// For compact output "{"a":1}" of 7 bytes this keeps 6 bytes (5 without a
+					// trailing comma) starting after the opening brace.
 					byte[] Bytes = new byte[Stream.Length - SizeofBrackets()];
 
 					// GetBuffer avoids a copy, but only the first Stream.Length bytes of it are

@@ -41,7 +41,8 @@ namespace LanlaZa.IO {
     /// A rename moves the tracked path to the new name; other events just refresh the current info.
     /// </summary>
     private void _HandleFileChanged(object sender, FileSystemEventArgs EventArgs) {
-      if(EventArgs.ChangeType is WatcherChangeTypes.Renamed) _UpdateFileInfo(EventArgs.FullPath);
+      // A rename replaces the file info, so it waits for a running write to end.
+      if(EventArgs.ChangeType is WatcherChangeTypes.Renamed) lock(_WriteLock) _UpdateFileInfo(EventArgs.FullPath);
       else _UpdateFileInfo();
     }
     /// <summary>
@@ -103,10 +104,9 @@ namespace LanlaZa.IO {
     }
     private void _Append(ReadOnlySpan<byte> Content) {
       lock(_WriteLock) {
-        // The file info is refreshed, as the watcher updates it only later; reading Length then
-        // fails on a file that is gone, before the stream is opened.
+        // The file info is refreshed, as the watcher updates it only later; a file that is gone
+        // is created again when the stream is opened.
         _FileInfo.Refresh();
-        _ = _FileInfo.Length;
         using FileStream WriteStream = _FileInfo.OpenWrite();
         WriteStream.Seek(0, SeekOrigin.End);
         WriteStream.Write(Content);

@@ -35,8 +35,8 @@ namespace LanlaZa.Rensaza
         private ConcurrentDictionary<Guid, ISectionMarker<long>> _AddReturnKeyMarkerMap(RensazaComponentKey ComponenetKey)
         {
             ConcurrentDictionary<Guid, ISectionMarker<long>> sectionMarkers = new ConcurrentDictionary<Guid, ISectionMarker<long>>();
-            _Content.TryAdd(ComponenetKey, sectionMarkers);
-            return sectionMarkers;
+            // A map another thread added first for the same key is the one returned.
+            return _Content.GetOrAdd(ComponenetKey, sectionMarkers);
         }
         public IReadOnlyCollection<RensazaComponentKey> Keys
         {

@@ -75,7 +75,8 @@ namespace LanlaZa.Rensaza
             int AssemblyByteLength = 16;
             int FileSizeByteLength = sizeof(ulong);
 
-            return (ushort)(_RensazaHeaderByteLength + AssemblyByteLength + FileSizeByteLength);
+            // The header length is worked out here, as its field is initialised after this one.
+            return (ushort)(_GetRensazaHeaderByteLength() + AssemblyByteLength + FileSizeByteLength);
         }
         /// <summary>
         /// Header length is the version bytes plus the padded file type bytes plus the 8-byte file

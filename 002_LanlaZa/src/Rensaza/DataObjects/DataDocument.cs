@@ -55,9 +55,10 @@ namespace LanlaZa.Rensaza.DataObjects
             get => _ComponentMap;
             set
             {
-                // Setting the map disposes the current provider but keeps the reference, leaving
-                // ComponentProvider pointing at a disposed object.
+                // Setting the map disposes the current provider and drops it, so ComponentProvider
+                // never gives a disposed object.
                 _ComponentProvider?.Dispose();
+                _ComponentProvider = default;
 
                 _ComponentMap = value;
             }

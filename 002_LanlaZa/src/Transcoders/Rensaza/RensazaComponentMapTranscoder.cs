@@ -221,12 +221,12 @@ namespace LanlaZa.Transcoders.Rensaza
         [return: NotNull]
         public ulong EvalBytesToWrite([DisallowNull] object Value)
         {
-            // Only IRensazaComponentMap is accepted here; any other type, including a map that is
-            // only IReadOnlyRensazaComponentMap, throws.
+            // Any IReadOnlyRensazaComponentMap is accepted here, as both Transcode overloads
+            // encode one; any other type throws.
             return
                 ThrowHelper.AssertArgumentNotNull(Value)
-                    is IRensazaComponentMap rensazaComponentMap
-                ? _EvalBytesToWrite<IRensazaComponentMap>(rensazaComponentMap)
+                    is IReadOnlyRensazaComponentMap rensazaComponentMap
+                ? _EvalBytesToWrite<IReadOnlyRensazaComponentMap>(rensazaComponentMap)
                 : ThrowHelper.Throw(ExceptionTypeTarget.Argument,
                     ThrowHelper.GetMessage(ExceptionMessageTemplate.UnsupportedType, Value.GetType()));
         }

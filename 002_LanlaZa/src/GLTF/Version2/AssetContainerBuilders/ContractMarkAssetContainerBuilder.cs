@@ -152,14 +152,12 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 			// Nested marks are built recursively on the same emitter, so their exceptions join
 			// this builder's collection.
 			_BuildNode(Element, NodeCreator);
-			// 1 / SourceCount is integer division, so for any count above one the reported
-			// fraction is 0 before conversion.
 			if(Element.Count < 0)
 			{
 				_ProgressEmitter.OnNodeBuilderProgressUpdated
 				(
 					se: this, ev: new ProgressEventArgs<AggregateException>(
-						Progress: Convert.ToSingle(1 / SourceCount),
+						Progress: 1f / SourceCount,
 						TheException: null,
 						paramEventType: EventType.Default
 					)

@@ -60,9 +60,8 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 				_Source = Source;
 				_Target = Target;
 
-				// Count holds only vertices whose chosen property is non-null, but enumeration
-				// yields every vertex, so both agree only when none are null; a null source gives
-				// 0.
+				// Count and enumeration both take only the vertices whose chosen property is
+				// non-null; a null source gives 0.
 				Count = _Target switch
 				{
 					VertexNullableProperties.Position => _Source?.Count(x => (x.Position != null)) ?? 0,
@@ -83,6 +82,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 						foreach(IReadOnlyVertex<IReadOnlyCoordinate3D?> x in _Source)
 						{
 							IReadOnlyCoordinate3D y = x.Position;
+							if(y is null) continue;
 							yield return (y!.X, y.Y, y.Z);
 						}
 						break;
@@ -90,6 +90,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 						foreach(IReadOnlyVertex<IReadOnlyCoordinate3D?> x in _Source)
 						{
 							IReadOnlyCoordinate3D y = x.Normal;
+							if(y is null) continue;
 							// The casts pick X and Y through the base coordinate interfaces; the
 							// values are the same normal components.
 							yield return (((IReadOnlyCoordinate)y!).X, ((IReadOnlyCoordinate2D)y!).Y, y.Z);
@@ -183,7 +184,9 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 			// positions in that list.
 			ElementPrimitive.WithVertices(new SpatialTuplesProxy(Source.Geometry.Mesh.DistinctVertices, VertexNullableProperties.Position));
 
-			ElementPrimitive.WithNormals(new SpatialTuplesProxy(Source.Geometry.Mesh.DistinctVertices, VertexNullableProperties.Normal));
+			// Normals are written only when every vertex has one, so each position keeps its normal.
+			SpatialTuplesProxy Normals = new SpatialTuplesProxy(Source.Geometry.Mesh.DistinctVertices, VertexNullableProperties.Normal);
+			if(Normals.Count == Source.Geometry.Mesh.DistinctVertices.Count) { ElementPrimitive.WithNormals(Normals); }
 			_ProgressEmitter.UpdateProgress(0.500f);
 		}
 

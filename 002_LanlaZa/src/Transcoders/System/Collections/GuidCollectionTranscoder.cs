@@ -50,7 +50,7 @@ namespace LanlaZa.Transcoders.System.Collections
             => _EvalBytesToWrite((ulong)Value.Count);
         /// <inheritdoc/>
         public ulong EvalBytesToRead([DisallowNull] ReadOnlySpan<byte> Value)
-            => (ulong)(_HeaderByteLength + _UInt32Transcoder.Transcode(Value).Value * 16);
+            => _EvalBytesToWrite(_UInt32Transcoder.Transcode(Value).Value);
         /// <inheritdoc/>
         public ulong EvalBytesToWrite([DisallowNull] object Value)
         {
