@@ -8,6 +8,7 @@ using LanlaZa.Factories;
 using RensazaCommon.Events.Enums;
 using RensazaDocument;
 using RensazaDocument.Interfaces;
+using RensazaGeometry.Factories;
 using RensazaGLTF.Version2.Factories;
 using RensazaGLTF.Version2.Interop.Interfaces;
 using Xunit;
@@ -186,10 +187,10 @@ namespace LanlaZa.Tests
         public void ItemWithAVertexWithoutANormal_IsWrittenWithoutNormals()
         {
             var Item = new ContractMarkItem("Unlit", Guid.NewGuid());
-            var Vertices = new[] { (0f, 1f), (1f, 0f), (0f, 0f) }.Select(Point => RensazaGeometry.Factories.Geometry.GetReadOnlyVertex(
-                RensazaGeometry.Factories.Geometry.GetReadOnlyCoordinate3D(Point.Item1, Point.Item2, 0f),
-                Point.Item2 > 0f ? null : RensazaGeometry.Factories.Geometry.GetReadOnlyCoordinate3D(0f, 0f, 1f))).ToArray();
-            Item.Geometry.SetMesh(RensazaGeometry.Factories.Geometry.GetReadOnlyTriangleCollection(Vertices, new uint[] { 0, 1, 2 }));
+            var Vertices = new[] { (0f, 1f), (1f, 0f), (0f, 0f) }.Select(Point => Geometry.GetReadOnlyVertex(
+                Geometry.GetReadOnlyCoordinate3D(Point.Item1, Point.Item2, 0f),
+                Point.Item2 > 0f ? null : Geometry.GetReadOnlyCoordinate3D(0f, 0f, 1f))).ToArray();
+            Item.Geometry.SetMesh(Geometry.GetReadOnlyTriangleCollection(Vertices, new uint[] { 0, 1, 2 }));
 
             JsonElement Json = _ParseConsistentGLB(_Write<IContractMarkItem>(Item, out _));
 
