@@ -11,7 +11,7 @@ namespace LanlaZa.Example
     /// <summary>
     /// Reads a Rensaza document, lists its models, contract marks, items and attributes, and
     /// writes the binary glTF of its models.
-    /// Usage: dotnet run --project 002_LanlaZa/Example -- &lt;file&gt; [out.glb]
+    /// Usage: dotnet run --project LanlaZa/Example -- &lt;file&gt; [out.glb]
     /// </summary>
     internal static class Program
     {
