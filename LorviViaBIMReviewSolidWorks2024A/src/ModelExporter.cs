@@ -85,7 +85,7 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             return document;
         }
 
-        private void CreateAssemblyFromAssemblyBrokenDown(IComponent2 modelComponent, ref StruWalkerModel model, Assembly parentAssembly, Matrix4 identity)
+        private void CreateAssemblyFromAssemblyBrokenDown(IComponent2 modelComponent, ref StruWalkerModel model, Assembly parentAssembly, Matrix4 transform)
         {
             var assembly = new Assembly(model);
 
@@ -211,7 +211,7 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                         object[] bodies = bodyFolder.GetBodies();
                         if (bodies != null)
                         {
-                            foreach (IBody2 body in ((IEnumerable)bodies).Cast<IBody2>().ToArray())
+                            foreach (IBody2 body in bodies.Cast<IBody2>().ToArray())
                             {
                                 string materialId = body.GetMaterialIdName2();
 
@@ -243,13 +243,13 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                     {
                         var customPropertyManager = subfeature.CustomPropertyManager;
                         dynamic propertyNames = customPropertyManager?.GetNames();
-                        string outobjVal, val;
-                        var headers = new Dictionary<string, string>();
+                        string rawValue, resolvedValue;
+                        var cutListProperties = new Dictionary<string, string>();
                         if (propertyNames != null && propertyNames.Length > 0)
                         {
                             foreach (string name in propertyNames)
                             {
-                                customPropertyManager.Get2(name, out val, out outobjVal);
+                                customPropertyManager.Get2(name, out rawValue, out resolvedValue);
                                 // Cut-list property definitions are always registered as strings,
                                 // whatever their type in the CAD file. An existing definition of
                                 // the same name is kept unchanged.
@@ -261,14 +261,14 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                                 // is what gets stored. A repeated name within one folder would
                                 // make Add throw, which ends the whole export in the catch of
                                 // CreateDocument.
-                                headers.Add(name, outobjVal);
+                                cutListProperties.Add(name, resolvedValue);
                             }
                         }
 
                         object[] bodies = cutListBodyFolder.GetBodies();
                         if (bodies != null)
                         {
-                            foreach (IBody2 body in ((IEnumerable)bodies).Cast<IBody2>().ToArray())
+                            foreach (IBody2 body in bodies.Cast<IBody2>().ToArray())
                             {
                                 string materialId = body.GetMaterialIdName2();
 
@@ -285,11 +285,11 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                                     localparentAssembly.AddEntity(walkerModelEntity);
                                     model.AddEntity(walkerModelEntity);
                                 }
-                                foreach (var header in headers)
+                                foreach (var property in cutListProperties)
                                 {
                                     // Every body in the folder gets the same set of cut-list
                                     // values.
-                                    walkerModelEntity.SetAttribute(header.Key, header.Value);
+                                    walkerModelEntity.SetAttribute(property.Key, property.Value);
                                 }
                             }
                         }
@@ -340,8 +340,8 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             int attrSpecificCount = customPropSpecific.Count;
             object[] attrSpecificNames = (object[])customPropSpecific.GetNames();
 
-            string value1 = null;
-            string value2 = null;
+            string rawValue = null;
+            string resolvedValue = null;
 
             for (int i = 0; i < attrGeneralCount; i++)
             {
@@ -349,16 +349,16 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                 // Get4 is called with caching off, and only the resolved value is used. The
                 // general manager, keyed by an empty configuration name, holds document-wide
                 // properties.
-                customPropGeneral.Get4(attrGeneralName, false, out value1, out value2);
+                customPropGeneral.Get4(attrGeneralName, false, out rawValue, out resolvedValue);
 
                 swCustomInfoType_e dataType = (swCustomInfoType_e)customPropGeneral.GetType2(attrGeneralName);
                 AddAttributeDefinition(model, attrGeneralName, dataType);
                 
                 // Quantity must always be a string
                 if (attrGeneralName == "QTE")
-                    entity.SetAttribute(attrGeneralName, value2);
+                    entity.SetAttribute(attrGeneralName, resolvedValue);
                 else
-                    entity.SetAttribute(attrGeneralName, CastRetrievedValue(dataType, value2));
+                    entity.SetAttribute(attrGeneralName, CastRetrievedValue(dataType, resolvedValue));
             }
 
             // Configuration-specific properties are applied after the general ones, so a name
@@ -366,16 +366,16 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             for (int i = 0; i < attrSpecificCount; i++)
             {
                 var attrSpecificName = attrSpecificNames[i].ToString();
-                customPropSpecific.Get4(attrSpecificName, false, out value1, out value2);
+                customPropSpecific.Get4(attrSpecificName, false, out rawValue, out resolvedValue);
 
                 swCustomInfoType_e dataType = (swCustomInfoType_e)customPropSpecific.GetType2(attrSpecificName);
                 AddAttributeDefinition(model, attrSpecificName, dataType);
 
                 // Quantity must always be a string
                 if (attrSpecificName == "QTE")
-                    entity.SetAttribute(attrSpecificName, value2);
+                    entity.SetAttribute(attrSpecificName, resolvedValue);
                 else
-                    entity.SetAttribute(attrSpecificName, CastRetrievedValue(dataType, value2));
+                    entity.SetAttribute(attrSpecificName, CastRetrievedValue(dataType, resolvedValue));
             }
         }
 
@@ -389,22 +389,22 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             int attrSpecificCount = customPropSpecific.Count;
             object[] attrSpecificNames = (object[])customPropSpecific.GetNames();
 
-            string value1 = null;
-            string value2 = null;
+            string rawValue = null;
+            string resolvedValue = null;
 
             for (int i = 0; i < attrGeneralCount; i++)
             {
                 var attrGeneralName = attrGeneralNames[i].ToString();
-                customPropGeneral.Get4(attrGeneralName, false, out value1, out value2);
+                customPropGeneral.Get4(attrGeneralName, false, out rawValue, out resolvedValue);
 
                 swCustomInfoType_e dataType = (swCustomInfoType_e)customPropGeneral.GetType2(attrGeneralName);
                 AddAttributeDefinition(model, attrGeneralName, dataType);
 
                 // Quantity must always be a string
                 if (attrGeneralName == "QTE")
-                    assembly.SetAttribute(attrGeneralName, value2);
+                    assembly.SetAttribute(attrGeneralName, resolvedValue);
                 else
-                    assembly.SetAttribute(attrGeneralName, CastRetrievedValue(dataType, value2));
+                    assembly.SetAttribute(attrGeneralName, CastRetrievedValue(dataType, resolvedValue));
             }
 
             // Configuration-specific properties are applied second, so they win over general
@@ -412,16 +412,16 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
             for (int i = 0; i < attrSpecificCount; i++)
             {
                 var attrSpecificName = attrSpecificNames[i].ToString();
-                customPropSpecific.Get4(attrSpecificName, false, out value1, out value2);
+                customPropSpecific.Get4(attrSpecificName, false, out rawValue, out resolvedValue);
 
                 swCustomInfoType_e dataType = (swCustomInfoType_e)customPropSpecific.GetType2(attrSpecificName);
                 AddAttributeDefinition(model, attrSpecificName, dataType);
 
                 // Quantity must always be a string
                 if (attrSpecificName == "QTE")
-                    assembly.SetAttribute(attrSpecificName, value2);
+                    assembly.SetAttribute(attrSpecificName, resolvedValue);
                 else
-                    assembly.SetAttribute(attrSpecificName, CastRetrievedValue(dataType, value2));
+                    assembly.SetAttribute(attrSpecificName, CastRetrievedValue(dataType, resolvedValue));
             }
         }
 
@@ -499,7 +499,7 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                 case swCustomInfoType_e.swCustomInfoYesOrNo:
                     // Only the exact text "Yes" gives true. Any other text, including a different
                     // case, gives false.
-                    return (value == "Yes" ? 1 : 0) == 1;
+                    return value == "Yes";
 
                 default:
                     return value;
@@ -522,23 +522,23 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                     {
                         double[] p = (double[])solidworksSurface.CylinderParams;
 
-                        var normalVector = new Vector3(p[0], p[1], p[2]);
-                        var direction = new Vector3(p[3], p[4], p[5]);
+                        var origin = new Vector3(p[0], p[1], p[2]);
+                        var axis = new Vector3(p[3], p[4], p[5]);
 
                         // A cylinder is modelled as a cone with a 90-degree angle. Values 0 to 2
                         // are the origin, 3 to 5 the axis, and 6 the radius.
-                        return new Cone(normalVector, direction, p[6], 90.0);
+                        return new Cone(origin, axis, p[6], 90.0);
                     }
                 case (int)swSurfaceTypes_e.CONE_TYPE:
                     {
                         double[] p = (double[])solidworksSurface.ConeParams;
 
-                        var normalVector = new Vector3(p[0], p[1], p[2]);
-                        var yVector = new Vector3(p[3], p[4], p[5]);
+                        var origin = new Vector3(p[0], p[1], p[2]);
+                        var axis = new Vector3(p[3], p[4], p[5]);
 
                         // Cone parameters are passed through in the order given: origin, axis,
                         // radius, then the half angle.
-                        return new Cone(normalVector, yVector, p[6], p[7]);
+                        return new Cone(origin, axis, p[6], p[7]);
                     }
             }
 
@@ -592,62 +592,62 @@ namespace LorviVia.BIMReview.SolidWorks2024Addin
                     return null;
             }
 
-            Vector3 direction = Vector3.Zero;
-            Vector3 lastTangent = Vector3.Zero;
+            Vector3 startPoint = Vector3.Zero;
+            Vector3 endPoint = Vector3.Zero;
             // Closed edges, such as a full circle, have the same or no end vertices. A single
             // point on the curve then serves as both ends, making a one-edge loop.
             if (solidworksEdge.GetStartVertex() == solidworksEdge.GetEndVertex() || solidworksEdge.GetStartVertex() == null || solidworksEdge.GetEndVertex() == null)
             {
-                // If we are are a 1 edge loop then we need to set the last tangent depending on the edge type
+                // If we are a 1 edge loop then we need to set the end point depending on the edge type
                 if (modelCurve is Arc)
                 {
                     var modelArc = (Arc)modelCurve;
                     Vector3 anyPerpendicular = modelArc.Normal.GetAnyPerpendicular();
 
-                    direction = modelArc.Centre + anyPerpendicular * modelArc.Radius;
+                    startPoint = modelArc.Centre + anyPerpendicular * modelArc.Radius;
 
                     // Both ends are the same point, so the edge starts and ends there.
-                    lastTangent = direction;
+                    endPoint = startPoint;
                 }
                 else if (modelCurve is Ellipse)
                 {
                     var modelEllipse = (Ellipse)modelCurve;
-                    direction = modelEllipse.Centre + modelEllipse.MajorAxisDirection * modelEllipse.MajorAxisRadius;
+                    startPoint = modelEllipse.Centre + modelEllipse.MajorAxisDirection * modelEllipse.MajorAxisRadius;
 
-                    lastTangent = direction;
+                    endPoint = startPoint;
                 }
             }
             else
             {
                 double[] startCoord = (double[])solidworksEdge.GetStartVertex().GetPoint();
-                direction = new Vector3(startCoord);
+                startPoint = new Vector3(startCoord);
 
                 double[] endCoord = (double[])solidworksEdge.GetEndVertex().GetPoint();
-                lastTangent = new Vector3(endCoord);
+                endPoint = new Vector3(endCoord);
             }
 
             Vertex firstVertex = null;
             // Both ends are looked up through the tolerant comparer, so points within 0.001 of an
             // existing vertex reuse that vertex, and adjacent edges share it.
-            if (vertexMap.ContainsKey(direction))
+            if (vertexMap.ContainsKey(startPoint))
             {
-                firstVertex = vertexMap[direction];
+                firstVertex = vertexMap[startPoint];
             }
             else
             {
-                firstVertex = new Vertex(new Vector3(direction));
-                vertexMap.Add(direction, firstVertex);
+                firstVertex = new Vertex(new Vector3(startPoint));
+                vertexMap.Add(startPoint, firstVertex);
             }
 
             Vertex secondVertex;
-            if (vertexMap.ContainsKey(lastTangent))
+            if (vertexMap.ContainsKey(endPoint))
             {
-                secondVertex = vertexMap[lastTangent];
+                secondVertex = vertexMap[endPoint];
             }
             else
             {
-                secondVertex = new Vertex(new Vector3(lastTangent));
-                vertexMap.Add(lastTangent, secondVertex);
+                secondVertex = new Vertex(new Vector3(endPoint));
+                vertexMap.Add(endPoint, secondVertex);
             }
 
             return new Edge(firstVertex, secondVertex, modelCurve);
