@@ -67,7 +67,7 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
         }
 
         [Fact]
-        public void A1_ConnectToSW_AddsThePartAndAssemblyCommands_DisconnectRemovesThem()
+        public void ConnectToSW_AddsThePartAndAssemblyCommands_DisconnectRemovesThem()
         {
             var app = new SldWorksApp();
             var addin = new BIMReviewAddin();
@@ -82,7 +82,7 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
         }
 
         [Fact]
-        public void A2_Part_ReadsBackAsOneModelWithTypedPropertiesAndRotatedBodiesInMm()
+        public void Part_ReadsBackAsOneModelWithTypedPropertiesAndRotatedBodiesInMm()
         {
             // The sample part with one more Number property, "3.7", and an empty Double and Number.
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
@@ -135,7 +135,7 @@ namespace LorviViaBIMReviewSolidWorks2024A.Tests
         }
 
         [Fact]
-        public void A3_Assembly_ReadsBackWithEveryComponentUnderItsAssemblyAndPlacedInMm()
+        public void Assembly_ReadsBackWithEveryComponentUnderItsAssemblyAndPlacedInMm()
         {
             IDocument read = SaveAndRead(Create(Path.Combine(_Samples, "Assembly.json")));
 
