@@ -23,7 +23,7 @@ namespace LanlaZa.Rensaza.DataObjects
             Name = Key.Name;
 
             // The geometry receives this item as its owner.
-            Geometry = new DataContaractMarkItemGeometry(Key.GeometryID, ComponentProvider, this);
+            Geometry = new DataContractMarkItemGeometry(Key.GeometryID, ComponentProvider, this);
         }
 
         public override IAttributeSet Attributes => _DecoratedResolver.Resolve;

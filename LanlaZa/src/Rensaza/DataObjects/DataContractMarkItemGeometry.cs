@@ -10,19 +10,19 @@ using System.Threading;
 
 namespace LanlaZa.Rensaza.DataObjects
 {
-    internal sealed class DataContaractMarkItemGeometry : AElementComponent<IContractMarkItem>,
+    internal sealed class DataContractMarkItemGeometry : AElementComponent<IContractMarkItem>,
         IContractMarkItemGeometry
     {
         private readonly Lazy<IContractMarkItemGeometry> _LazyGeometryComposite;
         private IComponentProvider _ComponentProvider;
 
-        public DataContaractMarkItemGeometry(Guid ID,
+        public DataContractMarkItemGeometry(Guid ID,
             IComponentProvider ComponentProvider, IContractMarkItem Owner) : base(Owner, ID)
         {
             // ExecutionAndPublication makes the loader run at most once even under concurrent
             // access, which matters because it pops the component from the provider.
             _LazyGeometryComposite = new Lazy<IContractMarkItemGeometry>(
-                _LoadCompoposite, LazyThreadSafetyMode.ExecutionAndPublication);
+                _LoadComposite, LazyThreadSafetyMode.ExecutionAndPublication);
             _ComponentProvider = ComponentProvider;
         }
 
@@ -30,7 +30,7 @@ namespace LanlaZa.Rensaza.DataObjects
 
         public override string Name => _LazyGeometryComposite.Value.Name;
 
-        public RensazaGeometry.Collections.Interfaces.IReadOnlyTriangleCollection<RensazaGeometry.Interfaces.IReadOnlyCoordinate3D> Mesh => _LazyGeometryComposite.Value.Mesh;
+        public IReadOnlyTriangleCollection<IReadOnlyCoordinate3D> Mesh => _LazyGeometryComposite.Value.Mesh;
 
         public IMaterial Material => _LazyGeometryComposite.Value.Material;
 
@@ -45,7 +45,7 @@ namespace LanlaZa.Rensaza.DataObjects
 
         /* -------------------- Helpers ----------------------- */
 
-        private IContractMarkItemGeometry _LoadCompoposite()
+        private IContractMarkItemGeometry _LoadComposite()
         {
             // The component is popped, not read, so a second load would not find it again; the
             // lazy wrapper guarantees there is only one.
