@@ -202,7 +202,7 @@ namespace LanlaZa
             /// A cached buffer is reused without another read; otherwise a rented buffer is filled
             /// from the stream and then cached.
             /// </summary>
-            private bool _TryGetCompnentData(
+            private bool _TryGetComponentData(
                 ISectionMarker<long> SectionMarker,
                 out byte[] ComponentData)
             {
@@ -332,7 +332,7 @@ namespace LanlaZa
                 Action<long> DisposePredicate)
                 where TComponentKey : IComponentKey
             {
-                if (_TryGetCompnentData(SectionMarker, out var data))
+                if (_TryGetComponentData(SectionMarker, out var data))
                 {
                     var (readComponent, bytesRead) = Factories.Transcoder.Transcode<TComponentKey>(data);
 
@@ -393,7 +393,7 @@ namespace LanlaZa
                 {
                     // An ID absent from the mappings throws from the indexer instead of falling
                     // back to empty data.
-                    if (_TryGetCompnentData(mappings[ID], out byte[] data))
+                    if (_TryGetComponentData(mappings[ID], out byte[] data))
                     {
                         try
                         {
@@ -427,7 +427,7 @@ namespace LanlaZa
 
 
                 if (_ComponentMap.TryGetSectionMarkers<TComponent>(out var mappings) &&
-                    _TryGetCompnentData(mappings[ID], out var data))
+                    _TryGetComponentData(mappings[ID], out var data))
                 {
                     var (readComponent, bytesRead) = Factories.Transcoder.Transcode<TComponent>(data);
 
@@ -458,7 +458,7 @@ namespace LanlaZa
                 {
                     foreach (var mapping in mappings)
                     {
-                        if (_TryGetCompnentData(mapping.Value, out var data))
+                        if (_TryGetComponentData(mapping.Value, out var data))
                         {
                             yield return (mapping.Key, data);
                         }
