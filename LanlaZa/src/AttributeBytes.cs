@@ -88,11 +88,11 @@ namespace LanlaZa
 
 
             public static byte IDByteLength => 16;
-            public static byte TotalLengthByteLength => 8;
+            public static byte TotalLengthByteLength => _TotalLengthByteLength;
             /// <summary>
             /// Example: a body of 40 bytes gives a total of 24 + 40 = 64.
             /// </summary>
-            public static byte HeaderByteLength => 24; //16 + 8
+            public static byte HeaderByteLength => _HeaderByteLength; //16 + 8
 
 
             public static ulong GetTotalByteLength(
