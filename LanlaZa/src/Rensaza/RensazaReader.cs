@@ -35,7 +35,7 @@ namespace LanlaZa.Rensaza
     internal sealed class RensazaReader<TStream> : AProgressEmitter<IDocument, IOException>, IStreamReader<TStream, IDocument>
         where TStream : Stream
     {
-        private static readonly IByteTranscoder<ComponentNullableProperties> _ComponentNullablsFlagTranscoder = new EnumTranscoder<ComponentNullableProperties>();
+        private static readonly IByteTranscoder<ComponentNullableProperties> _ComponentNullablesFlagTranscoder = new EnumTranscoder<ComponentNullableProperties>();
         private static readonly RensazaComponentKey _DecoratedComponentLegend = RensazaResources._ComponentKeyMap[typeof(IAttributeSet)];
         private static readonly RensazaComponentKey _ContractMarkLegend = RensazaResources._ComponentKeyMap[typeof(IContractMark)];
         private static readonly RensazaComponentKey _ContractMarkItemLegend = RensazaResources._ComponentKeyMap[typeof(IContractMarkItem)];
@@ -163,7 +163,7 @@ namespace LanlaZa.Rensaza
                 Source.ReadExactly(HeaderBuffer, 0, BytesToRead);
                 // The nullable-properties flag in the first bytes decides whether a name length
                 // field follows.
-                ComponentNullableProperties NullablePropertiesFlag = _ComponentNullablsFlagTranscoder.Transcode(HeaderBuffer).Item1;
+                ComponentNullableProperties NullablePropertiesFlag = _ComponentNullablesFlagTranscoder.Transcode(HeaderBuffer).Item1;
 
                 if (NullablePropertiesFlag.HasFlag(ComponentNullableProperties.Name))
                 {
@@ -236,10 +236,10 @@ namespace LanlaZa.Rensaza
                 {
                     Span<byte> ByteLengthBufferSlice = new Span<byte>(ByteLengthBuffer, 0, ByteLengthBufferSize);
 
-                    IByteTranscoder<IRensazaComponentMap> ComponentMaTranscoder = Transcoder.Get<IRensazaComponentMap>();
+                    IByteTranscoder<IRensazaComponentMap> ComponentMapTranscoder = Transcoder.Get<IRensazaComponentMap>();
 
                     Source.ReadExactly(ByteLengthBufferSlice);
-                    ulong ComponentMapByteLength = ComponentMaTranscoder.EvalBytesToRead(ByteLengthBufferSlice);
+                    ulong ComponentMapByteLength = ComponentMapTranscoder.EvalBytesToRead(ByteLengthBufferSlice);
                     // For example, a length of 100 with 8 bytes already read needs at least 92
                     // bytes left in a seekable stream.
                     _AssertReadableByteLength(Source, ComponentMapByteLength, ByteLengthBufferSize);
@@ -254,8 +254,7 @@ namespace LanlaZa.Rensaza
                         // already advanced past it.
                         Source.ReadExactly(ComponentMapBufferSlice.Slice(ByteLengthBufferSize));
 
-                        (IRensazaComponentMap ComponentMapB, _) = ComponentMaTranscoder.Transcode(ComponentMapBufferSlice);
-                        ComponentMap = ComponentMapB;
+                        (ComponentMap, _) = ComponentMapTranscoder.Transcode(ComponentMapBufferSlice);
                     });
                 });
 
