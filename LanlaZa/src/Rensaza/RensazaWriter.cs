@@ -298,15 +298,15 @@ namespace LanlaZa.Rensaza
         /// Entries are added with empty markers first so the map encodes at its final size before
         /// any component offsets are known; later Update calls only replace markers.
         /// </summary>
-        private void _InitIDecoratedCompnonentTableEntry<TDecorated>(TDecorated Value) where TDecorated : IDecorated
+        private void _InitIDecoratedComponentTableEntry<TDecorated>(TDecorated Value) where TDecorated : IDecorated
         {
             _ComponentMap.AddOrUpdate(Value.Attributes, _DefaultSectionMarker);
             _ComponentMap.AddOrUpdate(Value, _DefaultSectionMarker);
         }
 
-        private void _InitIContractMarkItemCompnonentTableEntry<TContractMarkItem>(TContractMarkItem Value) where TContractMarkItem : IContractMarkItem
+        private void _InitIContractMarkItemComponentTableEntry<TContractMarkItem>(TContractMarkItem Value) where TContractMarkItem : IContractMarkItem
         {
-            _InitIDecoratedCompnonentTableEntry(Value);
+            _InitIDecoratedComponentTableEntry(Value);
             _ComponentMap.AddOrUpdate(Value.Geometry, _DefaultSectionMarker);
         }
 
@@ -321,9 +321,9 @@ namespace LanlaZa.Rensaza
 
                 // BufferedWrites to stream output bytes written & it is a known or can be accurately 
                 // estimated (through memory estimation) constant for smaller components
-                _Source.Models.ForEach(_InitIDecoratedCompnonentTableEntry);
-                _Source.ContractMarks.ForEach(_InitIDecoratedCompnonentTableEntry);
-                _Source.ContractMarkItems.ForEach(_InitIContractMarkItemCompnonentTableEntry);
+                _Source.Models.ForEach(_InitIDecoratedComponentTableEntry);
+                _Source.ContractMarks.ForEach(_InitIDecoratedComponentTableEntry);
+                _Source.ContractMarkItems.ForEach(_InitIContractMarkItemComponentTableEntry);
 
                 // This first copy only reserves space; its markers are all still the default.
                 _BufferedWrite(Target, _ComponentMap);
