@@ -67,7 +67,7 @@ namespace LanlaZa.Rensaza
         // write to stream
         public void Write([NotNull] IDocument Source, [NotNull] TStream Destination)
         {
-            var node = ThrowHelper.AssertArgumentNotNull(Destination, Assembly.GetExecutingAssembly(),
+            var Target = ThrowHelper.AssertArgumentNotNull(Destination, Assembly.GetExecutingAssembly(),
                 "Destination", nameof(Write));
 
             _Source = ThrowHelper.AssertArgumentNotNull(Source, Assembly.GetExecutingAssembly(),
@@ -75,14 +75,14 @@ namespace LanlaZa.Rensaza
 
             try
             {
-                if (node.CanWrite)
+                if (Target.CanWrite)
                 {
                     InvokeOnProgressUpdated(0f);
 
                     // Finalising seeks back to patch the component map and file size, so a
                     // non-seekable destination gets the whole file built in memory first and then
                     // copied.
-                    if (!node.CanSeek) // write to memory stream then to stream
+                    if (!Target.CanSeek) // write to memory stream then to stream
                     {
                         using (var stream = new MemoryStream())
                         {
@@ -93,18 +93,18 @@ namespace LanlaZa.Rensaza
                             stream.CopyTo(Destination);
                         }
                     }
-                    else _WriteToSeekable(node);
+                    else _WriteToSeekable(Target);
 
                     // Worker tasks record failures in the queue instead of throwing, so the stream
                     // is flushed and reported complete only when none were recorded.
                     if (_Exceptions.IsEmpty)
                     {
-                        node.Flush();
-                        InvokeOnProgressComplete(node);
+                        Target.Flush();
+                        InvokeOnProgressComplete(Target);
                     }
-                    else _CompleteOnException(node, new AggregateException(_Exceptions));
+                    else _CompleteOnException(Target, new AggregateException(_Exceptions));
                 }
-                else _CompleteOnException(node, new InvalidOperationException(
+                else _CompleteOnException(Target, new InvalidOperationException(
                     ThrowHelper.GetMessage(ReferenceType.Stream, ExceptionMessageTemplate.ReadOnly)));
 
             }
