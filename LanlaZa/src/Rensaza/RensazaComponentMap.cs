@@ -32,19 +32,18 @@ namespace LanlaZa.Rensaza
                     , new ConcurrentDictionary<Guid, ISectionMarker<long>>(x.Value.AsEnumerable()));
                 }));
         }
-        private ConcurrentDictionary<Guid, ISectionMarker<long>> _AddReturnKeyMarkerMap(RensazaComponentKey ComponenetKey)
+        private ConcurrentDictionary<Guid, ISectionMarker<long>> _AddReturnKeyMarkerMap(RensazaComponentKey ComponentKey)
         {
             ConcurrentDictionary<Guid, ISectionMarker<long>> sectionMarkers = new ConcurrentDictionary<Guid, ISectionMarker<long>>();
             // A map another thread added first for the same key is the one returned.
-            return _Content.GetOrAdd(ComponenetKey, sectionMarkers);
+            return _Content.GetOrAdd(ComponentKey, sectionMarkers);
         }
         public IReadOnlyCollection<RensazaComponentKey> Keys
         {
             get
             {
                 // Snapshot copy, unaffected by later adds or removes.
-                RensazaComponentKey[] keys = _Content.Keys.ToArray();
-                return keys;
+                return _Content.Keys.ToArray();
             }
         }
 
