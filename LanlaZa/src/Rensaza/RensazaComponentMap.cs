@@ -97,8 +97,8 @@ namespace LanlaZa.Rensaza
         {
             // Unlike AddOrUpdate, this throws KeyNotFoundException when the type has no entries
             // yet. A new id under an existing type is added.
-            var buf = _Content[RensazaResources._ComponentKeyMap[typeof(TComponent)]];
-            buf[Component.ID] = Marker;
+            var components = _Content[RensazaResources._ComponentKeyMap[typeof(TComponent)]];
+            components[Component.ID] = Marker;
         }
         private static readonly EqualityComparer<ISectionMarker<long>> _SectionMarkerEqualityComparer = EqualityComparer<ISectionMarker<long>>.Default;
         public bool Equals([AllowNull] IReadOnlyRensazaComponentMap other)
