@@ -77,10 +77,10 @@ namespace LanlaZa
 		/// Length defaults to the whole array; callers writing the same file must share one
 		/// TargetLock.
 		/// </summary>
-		public static void Write(byte[] Data, string Desitnation, object TargetLock, FileMode FileMode, int? Length = null)
+		public static void Write(byte[] Data, string Destination, object TargetLock, FileMode FileMode, int? Length = null)
 		{
 			lock (TargetLock)
-				using (FileStream Stream = File.Open(Desitnation, FileMode))
+				using (FileStream Stream = File.Open(Destination, FileMode))
 					Stream.Write(Data, 0, Length ?? Data.Length);
 		}
 
