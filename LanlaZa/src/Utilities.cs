@@ -13,8 +13,8 @@ namespace LanlaZa
 {
 	internal static class Utilities
   {
-		public const byte SizeOfIInt32SegmentMarker = 8;
-		public const byte SizeOfIInt64SegmentMarker = 16;
+		public const byte SizeOfInt32SectionMarker = 8;
+		public const byte SizeOfInt64SectionMarker = 16;
 
 		internal const byte _UTF8Comma = 0x2C;
 
