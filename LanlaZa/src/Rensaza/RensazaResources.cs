@@ -21,7 +21,7 @@ namespace LanlaZa.Rensaza
         /// not used here.
         /// </summary>
         public static readonly byte[] _FileSizeBytesPlaceholder = new byte[sizeof(ulong)];
-        public static readonly byte[] _RensazaFileTypeBytes = _GetRensazaFileHeaderBytes();
+        public static readonly byte[] _RensazaFileTypeBytes = _GetRensazaFileTypeBytes();
         public static readonly byte[] _RensazaAssemblyVersionBytes = _GetRensazaAssemblyVersionBytes();
         public static readonly ushort _MinimumFileLength = _GetMinimumFileLength();
         public static readonly ushort _RensazaHeaderByteLength = _GetRensazaHeaderByteLength();
@@ -58,17 +58,17 @@ namespace LanlaZa.Rensaza
 
             return AssemblyVersionBytes;
         }
-        private static byte[] _GetRensazaFileHeaderBytes()
+        private static byte[] _GetRensazaFileTypeBytes()
         {
             ulong FileTypeByteLength = StringTranscoder._EvalBytesToWrite(_RensazaFileType);
             // For example, 10 string bytes give 2 padding bytes (12 in total), and 12 string bytes
             // give 4 (16 in total).
             ulong PaddingByteLength = _DefaultPaddingTarget - (FileTypeByteLength % _DefaultPaddingTarget);
 
-            byte[] FileHeaderBytes = new byte[FileTypeByteLength + PaddingByteLength];
-            StringTranscoder._Transcode(_RensazaFileType, FileHeaderBytes, FileTypeByteLength);
+            byte[] FileTypeBytes = new byte[FileTypeByteLength + PaddingByteLength];
+            StringTranscoder._Transcode(_RensazaFileType, FileTypeBytes, FileTypeByteLength);
 
-            return FileHeaderBytes;
+            return FileTypeBytes;
         }
         private static ushort _GetMinimumFileLength()
         {
