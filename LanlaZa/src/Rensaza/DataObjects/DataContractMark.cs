@@ -67,7 +67,7 @@ namespace LanlaZa.Rensaza.DataObjects
                         // Each child is added with Link true so it gets this mark as its parent;
                         // nested marks load their own children lazily in turn.
                         _ComponentProvider.PopComponentKeysFor<ContractMarkComponentKey>(IDs)
-                            .ForEach(Info => _ContractMarks.Add(new DataContractMark(Info.Item1, Info.Item2, _ComponentProvider), Link: true));
+                            .ForEach(Info => _ContractMarks.Add(new DataContractMark(Info.ID, Info.Key, _ComponentProvider), Link: true));
                     }
                 }
 
@@ -92,7 +92,7 @@ namespace LanlaZa.Rensaza.DataObjects
                         _Key.PrimaryContractMarkItemIDs = null;
 
                         _ComponentProvider.PopComponentKeysFor<ContractMarkItemComponentKey>(IDs)
-                            .ForEach(Info => _ContractMarkItems.Add(new DataContractMarkItem(Info.Item1, Info.Item2, _ComponentProvider), Link: true));
+                            .ForEach(Info => _ContractMarkItems.Add(new DataContractMarkItem(Info.ID, Info.Key, _ComponentProvider), Link: true));
                     }
                 }
 
