@@ -18,7 +18,7 @@ namespace LanlaZa.Rensaza.DataObjects
         private readonly IDocument _Composite;
         private TComponentProvider _ComponentProvider;
         private IRensazaComponentMap _ComponentMap;
-        private bool _isDisposed;
+        private bool _IsDisposed;
 
         public DataDocument(IDocument Composite)
             : base(Composite.ID)
@@ -31,7 +31,7 @@ namespace LanlaZa.Rensaza.DataObjects
         /// </summary>
         ~DataDocument()
         {
-            if (!_isDisposed)
+            if (!_IsDisposed)
             {
                 Dispose();
             }
@@ -84,13 +84,13 @@ namespace LanlaZa.Rensaza.DataObjects
         /// </summary>
         public void Dispose()
         {
-            if (!_isDisposed)
+            if (!_IsDisposed)
             {
                 _ComponentProvider?.Dispose();
 
                 GC.SuppressFinalize(this);
 
-                _isDisposed = true;
+                _IsDisposed = true;
             }
         }
 
