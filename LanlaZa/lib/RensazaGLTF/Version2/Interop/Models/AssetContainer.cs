@@ -94,15 +94,15 @@ namespace RensazaGLTF.Version2.Interop.Models
         }
 
         /// <summary>
-        /// Creates a node named <paramref name="Name"/>, adds it to the nodes with the next index and to <paramref name="Parent"/>, all at once.
+        /// Creates a node named <paramref name="Name"/>, adds it to the nodes with the next index and to <paramref name="Siblings"/>, all at once.
         /// </summary>
-        internal IAssetContainerNode _AddNode(string Name, List<IAssetContainerNode> Parent)
+        internal IAssetContainerNode _AddNode(string Name, List<IAssetContainerNode> Siblings)
         {
             lock (_Lock)
             {
                 var Node = new AssetContainerNode(this, _Nodes.Count, Name);
                 _Nodes.Add(Node);
-                Parent.Add(Node);
+                Siblings.Add(Node);
                 return Node;
             }
         }
