@@ -1,4 +1,4 @@
-// Namespaces that the code imports, though it uses no type from them.
+// Namespaces that LanlaZa imports, though it uses no type from them.
 namespace RensazaCommon.Exceptions { }
 namespace RensazaCommon.Utilities.Monads { }
 namespace RensazaCommon.Extensions.System.Globalization { }

@@ -1,7 +1,7 @@
 namespace RensazaCommon.Utilities.Enums
 {
     /// <summary>
-    /// Names the kind of exception that <see cref="ThrowHelper"/> builds; several kinds are named twice, with and without the "Exception" suffix.
+    /// Names the kind of exception that <see cref="ThrowHelper"/> builds.
     /// </summary>
     public enum ExceptionTypeTarget
     {
