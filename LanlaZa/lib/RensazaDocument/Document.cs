@@ -37,7 +37,7 @@ namespace RensazaDocument
         public IDocumentElement this[Guid ID] => TryGetValue(ID) ?? throw new KeyNotFoundException(ID.ToString());
 
         public IDocumentElement TryGetValue(Guid ID)
-            => (IDocumentElement)_Models.TryGetValue(ID) ?? (IDocumentElement)_ContractMarks.TryGetValue(ID) ?? _ContractMarkItems.TryGetValue(ID);
+            => _Models.TryGetValue(ID) ?? (IDocumentElement)_ContractMarks.TryGetValue(ID) ?? _ContractMarkItems.TryGetValue(ID);
 
         public bool Add(IDocumentElement Element, bool Link = true)
         {
