@@ -13,7 +13,8 @@ using RensazaDocument.Interfaces;
 using RensazaGeometry.Collections.Interfaces;
 using RensazaGeometry.Interfaces;
 using RensazaGLTF.Version2.Specification.Interfaces;
-using LanlaZa.Rensaza;using LanlaZa.Rensaza.Interfaces;
+using LanlaZa.Rensaza;
+using LanlaZa.Rensaza.Interfaces;
 using LanlaZa.Transcoders.Interfaces;
 using LanlaZa.Transcoders.System;
 using LanlaZa.Transcoders.System.Collections;
@@ -186,32 +187,28 @@ namespace LanlaZa.Factories
             return _ISolidColourTranscoder;
         }
 
-        /// <summary>
-        /// The field is named as a segment transcoder but is returned under the section marker
-        /// interface. Both refer to one instance.
-        /// </summary>
         public static IByteTranscoder<ISectionMarker<int>> GetInt32SectionMarkerTranscoder()
         {
 
-            return _Int32SegmentTranscoder;
+            return _Int32SectionMarkerTranscoder;
         }
 
         public static IByteTranscoder<ISectionMarker<long>> GetInt64SectionMarkerTranscoder()
         {
 
-            return _Int64SegmentTranscoder;
+            return _Int64SectionMarkerTranscoder;
         }
 
         public static IByteTranscoder<ISectionMarker<uint>> GetUInt32SectionMarkerTranscoder()
         {
 
-            return _UInt32SegmentTranscoder;
+            return _UInt32SectionMarkerTranscoder;
         }
 
         public static IByteTranscoder<ISectionMarker<ulong>> GetUInt64SectionMarkerTranscoder()
         {
 
-            return _UInt64SegmentTranscoder;
+            return _UInt64SectionMarkerTranscoder;
         }
 
         /// <summary>
@@ -579,10 +576,10 @@ namespace LanlaZa.Factories
         private static readonly IByteTranscoder<System.Numerics.Vector2> _Vector2Transcoder = new Transcoders.System.Numerics.Vector2Transcoder();
         private static readonly IByteTranscoder<ISolidColour> _ISolidColourTranscoder = new Transcoders.RensazaCommon.ObjectModel.ISolidColourTranscoder();
         private static readonly IByteTranscoder<IColour> _IColourTranscoder = new Transcoders.RensazaCommon.ObjectModel.IColourTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<int>> _Int32SegmentTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.Int32ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<long>> _Int64SegmentTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.Int64ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<uint>> _UInt32SegmentTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.UInt32ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<ulong>> _UInt64SegmentTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.UInt64ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<int>> _Int32SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.Int32ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<long>> _Int64SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.Int64ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<uint>> _UInt32SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.UInt32ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<ulong>> _UInt64SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.UInt64ISectionMarkerTranscoder();
         private static readonly IByteTranscoder<IRensazaComponent> _IRensazaComponentTranscoder = new Transcoders.RensazaDocument.IRensazaComponentTranscoder();
         private static readonly IByteTranscoder<IAttribute> _IAttributeTranscoder = new Transcoders.RensazaDocument.IAttributeTranscoder();
         #endregion
