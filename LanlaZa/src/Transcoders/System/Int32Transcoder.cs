@@ -61,7 +61,7 @@ internal sealed class Int32Transcoder : IByteTranscoder<int> {
     ///     cref="IByteTranscoder.EvalBytesToRead(ReadOnlySpan{byte})" />
     public ulong EvalBytesToRead([NotNull] ReadOnlySpan<byte> Value) {
         // The width is fixed, so the content of Value is never looked at.
-        return 4;
+        return _ByteLength;
     }
 
     /// <inheritdoc

@@ -62,7 +62,7 @@ internal sealed class Int64Transcoder : IByteTranscoder<long> {
     ///     cref="IByteTranscoder.EvalBytesToRead(ReadOnlySpan{byte})" />
     public ulong EvalBytesToRead([NotNull] ReadOnlySpan<byte> Value) {
         // The width is fixed, so the bytes in Value are not inspected.
-        return 8;
+        return _ByteLength;
     }
 
     /// <inheritdoc

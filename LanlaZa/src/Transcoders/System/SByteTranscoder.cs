@@ -51,14 +51,14 @@ internal sealed class SByteTranscoder : IByteTranscoder<sbyte> {
     /// <summary>
     /// An sbyte always takes one byte, so the length does not depend on the value.
     /// </summary>
-    internal static ulong _EvalBytesToWrite() => 1;
+    internal static ulong _EvalBytesToWrite() => _ByteLength;
 
 
     /// <inheritdoc
     ///     cref="IByteTranscoder.EvalBytesToRead(ReadOnlySpan{byte})" />
     public ulong EvalBytesToRead([NotNull] ReadOnlySpan<byte> Value) {
         // The width is fixed, so the content of Value is never looked at.
-        return 1;
+        return _ByteLength;
     }
 
     /// <inheritdoc

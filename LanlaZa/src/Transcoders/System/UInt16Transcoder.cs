@@ -63,7 +63,7 @@ internal sealed class UInt16Transcoder : IByteTranscoder<ushort> {
     ///     cref="IByteTranscoder.EvalBytesToRead(ReadOnlySpan{byte})" />
     public ulong EvalBytesToRead([NotNull] ReadOnlySpan<byte> Value) {
         // The width is fixed, so the content of Value is never looked at.
-        return 2;
+        return _ByteLength;
     }
 
     /// <inheritdoc

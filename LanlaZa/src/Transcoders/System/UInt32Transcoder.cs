@@ -57,7 +57,7 @@ internal sealed class UInt32Transcoder : IByteTranscoder<uint> {
     ///     cref="IByteTranscoder.EvalBytesToRead(ReadOnlySpan{byte})" />
     public ulong EvalBytesToRead([NotNull] ReadOnlySpan<byte> Value) {
         // The width is fixed, so the bytes in Value are not inspected.
-        return 4;
+        return _ByteLength;
     }
 
     /// <inheritdoc
