@@ -15,7 +15,7 @@ namespace LanlaZa.Transcoders.System.Collections
     internal sealed class GuidCollectionTranscoder : IByteTranscoder<IReadOnlyCollection<Guid>>
     {
         private static readonly IByteTranscoder<uint> _UInt32Transcoder = Factories.Transcoder.GetUInt32Transcoder();
-        private const byte _HeaderByteLength = (4);
+        private const byte _HeaderByteLength = UInt32Transcoder._ByteLength;
         /// <summary>
         /// ValueCount must equal the number of items in Value, or the header and the body disagree.
         /// </summary>
@@ -26,8 +26,8 @@ namespace LanlaZa.Transcoders.System.Collections
             {
                 // Each Guid goes right after the previous one; the int cast limits offsets to int
                 // range.
-                _ = GuidTranscoder._Transcode(_g, Target.Slice((int)_writesum, (16)));
-                _writesum += (16);
+                _ = GuidTranscoder._Transcode(_g, Target.Slice((int)_writesum, GuidTranscoder._ByteLength));
+                _writesum += GuidTranscoder._ByteLength;
             }
             return _writesum;
         }
@@ -36,8 +36,8 @@ namespace LanlaZa.Transcoders.System.Collections
             ulong _writesum = UInt32Transcoder._Transcode((uint)Value.Count, Target);
             foreach (Guid _g in Value)
             {
-                _ = GuidTranscoder._Transcode(_g, Target.Slice((int)_writesum, (16)));
-                _writesum += (16);
+                _ = GuidTranscoder._Transcode(_g, Target.Slice((int)_writesum, GuidTranscoder._ByteLength));
+                _writesum += GuidTranscoder._ByteLength;
             }
             return _writesum;
         }
@@ -45,7 +45,7 @@ namespace LanlaZa.Transcoders.System.Collections
         /// The header is always present, so an empty collection still takes 4 bytes.
         /// </summary>
         internal static ulong _EvalBytesToWrite(ulong CollectionCount)
-            => _HeaderByteLength + CollectionCount * 16;
+            => _HeaderByteLength + CollectionCount * GuidTranscoder._ByteLength;
         internal static ulong _EvalBytesToWrite([DisallowNull] IReadOnlyCollection<Guid> Value)
             => _EvalBytesToWrite((ulong)Value.Count);
         /// <inheritdoc/>
@@ -85,12 +85,12 @@ namespace LanlaZa.Transcoders.System.Collections
             {
                 // Rejects a header count larger than the remaining bytes can hold, before
                 // allocating the array.
-                if (_CollCount > ((ulong)Value.Length - _BytesRead) / 16)
+                if (_CollCount > ((ulong)Value.Length - _BytesRead) / GuidTranscoder._ByteLength)
                     throw new ArgumentOutOfRangeException(nameof(Value));
                 Guid[] _vc = new Guid[(int)_CollCount];
                 for (int i = 0; i < _vc.Length; i++)
                 {
-                    (Guid v, ulong bytesread) = GuidTranscoder._Transcode(Value.Slice((int)_BytesRead, (16)));
+                    (Guid v, ulong bytesread) = GuidTranscoder._Transcode(Value.Slice((int)_BytesRead, GuidTranscoder._ByteLength));
                     _vc[i] = v;
                     // BytesRead ends at 4 + 16 * count.
                     _BytesRead += bytesread;

@@ -22,8 +22,8 @@ namespace LanlaZa.Transcoders.System.Numerics
             // The returned count is the sum of the per-field writes, 8 when each float takes 4
             // bytes.
             ulong _writesum = (0);
-            _writesum += SingleTranscoder._Transcode(Value.X, Target.Slice((0), (4)));
-            _writesum += SingleTranscoder._Transcode(Value.Y, Target.Slice((4), (4)));
+            _writesum += SingleTranscoder._Transcode(Value.X, Target.Slice(0, SingleTranscoder._ByteLength));
+            _writesum += SingleTranscoder._Transcode(Value.Y, Target.Slice(4, SingleTranscoder._ByteLength));
             return _writesum;
         }
         /// <summary>
@@ -35,8 +35,8 @@ namespace LanlaZa.Transcoders.System.Numerics
             // Each read adds its byte count to the running total, so BytesRead reflects what was
             // actually consumed.
             Vector2 _ret = new Vector2();
-            (_ret.X, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice((0), (4))), _readsum);
-            (_ret.Y, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice((4), (4))), _readsum);
+            (_ret.X, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice(0, SingleTranscoder._ByteLength)), _readsum);
+            (_ret.Y, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice(4, SingleTranscoder._ByteLength)), _readsum);
             return (_ret, _readsum);
         }
         internal static ulong _EvalBytesToWrite()

@@ -21,9 +21,9 @@ namespace LanlaZa.Transcoders.System.Numerics
         {
             // The returned count is the sum of the three writes, 12 when each float takes 4 bytes.
             ulong _writesum = (0);
-            _writesum += SingleTranscoder._Transcode(Value.X, Target.Slice((0), (4)));
-            _writesum += SingleTranscoder._Transcode(Value.Y, Target.Slice((4), (4)));
-            _writesum += SingleTranscoder._Transcode(Value.Z, Target.Slice((8), (4)));
+            _writesum += SingleTranscoder._Transcode(Value.X, Target.Slice(0, SingleTranscoder._ByteLength));
+            _writesum += SingleTranscoder._Transcode(Value.Y, Target.Slice(4, SingleTranscoder._ByteLength));
+            _writesum += SingleTranscoder._Transcode(Value.Z, Target.Slice(8, SingleTranscoder._ByteLength));
             return _writesum;
         }
         /// <summary>
@@ -34,9 +34,9 @@ namespace LanlaZa.Transcoders.System.Numerics
             ulong _readsum = (0);
             // The running total grows by each float's byte count, ending at 12.
             Vector3 _ret = new Vector3();
-            (_ret.X, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice((0), (4))), _readsum);
-            (_ret.Y, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice((4), (4))), _readsum);
-            (_ret.Z, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice((8), (4))), _readsum);
+            (_ret.X, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice(0, SingleTranscoder._ByteLength)), _readsum);
+            (_ret.Y, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice(4, SingleTranscoder._ByteLength)), _readsum);
+            (_ret.Z, _readsum) = Utilities.TrackTranscodeBytes(SingleTranscoder._Transcode(Value.Slice(8, SingleTranscoder._ByteLength)), _readsum);
             return (_ret, _readsum);
         }
         internal static ulong _EvalBytesToWrite()
