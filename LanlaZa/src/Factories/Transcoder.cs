@@ -46,7 +46,7 @@ namespace LanlaZa.Factories
         public static IByteTranscoder<T> GetEnumTranscoder<T>() where T : Enum
         {
 
-            return new Transcoders.System.EnumTranscoder<T>();
+            return new EnumTranscoder<T>();
         }
         
         public static IByteTranscoder<bool> GetBooleanTranscoder()
@@ -215,16 +215,16 @@ namespace LanlaZa.Factories
         /// A new instance is returned on each call. The table keeps the one made when the class
         /// initialises.
         /// </summary>
-        public static IByteTranscoder<RensazaGLTF.Version2.Specification.Interfaces.IMaterial> GetIMaterialTranscoder()
+        public static IByteTranscoder<IMaterial> GetIMaterialTranscoder()
         {
 
-            return new Transcoders.RensazaGLTF.Version2.Specification.IMaterialTranscoder();
+            return new IMaterialTranscoder();
         }
 
-        public static IByteTranscoder<RensazaGLTF.Version2.Specification.Interfaces.IPBRMetallicRoughness> GetIPBRMetallicRoughnessTranscoder()
+        public static IByteTranscoder<IPBRMetallicRoughness> GetIPBRMetallicRoughnessTranscoder()
         {
 
-            return new Transcoders.RensazaGLTF.Version2.Specification.IPBRMetallicRoughnessTranscoder();
+            return new IPBRMetallicRoughnessTranscoder();
         }
 
         public static IByteTranscoder<IRensazaComponent> GetIRensazaComponentTranscoder()
@@ -246,13 +246,13 @@ namespace LanlaZa.Factories
         public static IByteTranscoder<ISet<IAttribute>> GetIAttributeSetTranscoder()
         {
 
-            return new Transcoders.RensazaDocument.Collections.IAttributeSetTranscoder();
+            return new IAttributeSetTranscoder();
         }
 
         public static IByteTranscoder<ICollection<IAttribute>> GetIAttributeCollectionTranscoder()
         {
 
-            return new Transcoders.RensazaDocument.Collections.IAttributeCollectionTranscoder();
+            return new IAttributeCollectionTranscoder();
         }
 
         /// <summary>
@@ -262,13 +262,13 @@ namespace LanlaZa.Factories
         public static IByteTranscoder<IReadOnlyVertexCollection<TCoordinate>> GetIReadOnlyVertexCollectionTranscoder<TCoordinate>() where TCoordinate : IReadOnlyCoordinate
         {
 
-            return new Transcoders.RensazaGeometry.Collections.IReadOnlyVertexCollectionTranscoder<TCoordinate>();
+            return new IReadOnlyVertexCollectionTranscoder<TCoordinate>();
         }
 
         public static IByteTranscoder<IReadOnlyTriangleCollection<TCoordinate>> GetIReadOnlyTriangleCollectionTranscoder<TCoordinate>() where TCoordinate : IReadOnlyCoordinate
         {
 
-            return new Transcoders.RensazaGeometry.Collections.IReadOnlyTriangleCollectionTranscoder<TCoordinate>();
+            return new IReadOnlyTriangleCollectionTranscoder<TCoordinate>();
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace LanlaZa.Factories
         public static IByteTranscoder<IContractMarkItemGeometry> GetContractMarkItemGeometryTranscoder()
         {
 
-            return new Transcoders.RensazaDocument.IContractMarkItemGeometryTranscoder();
+            return new IContractMarkItemGeometryTranscoder();
         }
 
         public static IByteTranscoder<IModelComponentKey> GetModelComponentKeyTranscoder()
@@ -553,35 +553,35 @@ namespace LanlaZa.Factories
 
         #region _Transcoders
 
-        private static readonly IByteTranscoder<bool> _BooleanTranscoder = new Transcoders.System.BooleanTranscoder();
-        private static readonly IByteTranscoder<byte> _ByteTranscoder = new Transcoders.System.ByteTranscoder();
-        private static readonly IByteTranscoder<char> _CharTranscoder = new Transcoders.System.CharTranscoder();
-        private static readonly IByteTranscoder<double> _DoubleTranscoder = new Transcoders.System.DoubleTranscoder();
-        private static readonly IByteTranscoder<short> _Int16Transcoder = new Transcoders.System.Int16Transcoder();
-        private static readonly IByteTranscoder<int> _Int32Transcoder = new Transcoders.System.Int32Transcoder();
-        private static readonly IByteTranscoder<long> _Int64Transcoder = new Transcoders.System.Int64Transcoder();
-        private static readonly IByteTranscoder<sbyte> _SByteTranscoder = new Transcoders.System.SByteTranscoder();
-        private static readonly IByteTranscoder<float> _SingleTranscoder = new Transcoders.System.SingleTranscoder();
-        private static readonly IByteTranscoder<ushort> _UInt16Transcoder = new Transcoders.System.UInt16Transcoder();
-        private static readonly IByteTranscoder<uint> _UInt32Transcoder = new Transcoders.System.UInt32Transcoder();
-        private static readonly IByteTranscoder<ulong> _UInt64Transcoder = new Transcoders.System.UInt64Transcoder();
-        private static readonly IByteTranscoder<DateTime> _DateTimeTranscoder = new Transcoders.System.DateTimeTranscoder();
-        private static readonly IByteTranscoder<decimal> _DecimalTranscoder = new Transcoders.System.DecimalTranscoder();
-        private static readonly IByteTranscoder<Guid> _GuidTranscoder = new Transcoders.System.GuidTranscoder();
-        private static readonly IByteTranscoder<IReadOnlyCollection<Guid>> _GuidCollectionTranscoder = new Transcoders.System.Collections.GuidCollectionTranscoder();
-        private static readonly IByteTranscoder<string> _StringTranscoder = new Transcoders.System.StringTranscoder();
-        private static readonly IByteTranscoder<Type> _TypeTranscoder = new Transcoders.System.TypeTranscoder();
-        private static readonly IByteTranscoder<Version> _VersionTranscoder = new Transcoders.System.VersionTranscoder();
-        private static readonly IByteTranscoder<System.Numerics.Vector3> _Vector3Transcoder = new Transcoders.System.Numerics.Vector3Transcoder();
-        private static readonly IByteTranscoder<System.Numerics.Vector2> _Vector2Transcoder = new Transcoders.System.Numerics.Vector2Transcoder();
-        private static readonly IByteTranscoder<ISolidColour> _ISolidColourTranscoder = new Transcoders.RensazaCommon.ObjectModel.ISolidColourTranscoder();
-        private static readonly IByteTranscoder<IColour> _IColourTranscoder = new Transcoders.RensazaCommon.ObjectModel.IColourTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<int>> _Int32SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.Int32ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<long>> _Int64SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.Int64ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<uint>> _UInt32SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.UInt32ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<ISectionMarker<ulong>> _UInt64SectionMarkerTranscoder = new Transcoders.RensazaCommon.ObjectModel.Memory.UInt64ISectionMarkerTranscoder();
-        private static readonly IByteTranscoder<IRensazaComponent> _IRensazaComponentTranscoder = new Transcoders.RensazaDocument.IRensazaComponentTranscoder();
-        private static readonly IByteTranscoder<IAttribute> _IAttributeTranscoder = new Transcoders.RensazaDocument.IAttributeTranscoder();
+        private static readonly IByteTranscoder<bool> _BooleanTranscoder = new BooleanTranscoder();
+        private static readonly IByteTranscoder<byte> _ByteTranscoder = new ByteTranscoder();
+        private static readonly IByteTranscoder<char> _CharTranscoder = new CharTranscoder();
+        private static readonly IByteTranscoder<double> _DoubleTranscoder = new DoubleTranscoder();
+        private static readonly IByteTranscoder<short> _Int16Transcoder = new Int16Transcoder();
+        private static readonly IByteTranscoder<int> _Int32Transcoder = new Int32Transcoder();
+        private static readonly IByteTranscoder<long> _Int64Transcoder = new Int64Transcoder();
+        private static readonly IByteTranscoder<sbyte> _SByteTranscoder = new SByteTranscoder();
+        private static readonly IByteTranscoder<float> _SingleTranscoder = new SingleTranscoder();
+        private static readonly IByteTranscoder<ushort> _UInt16Transcoder = new UInt16Transcoder();
+        private static readonly IByteTranscoder<uint> _UInt32Transcoder = new UInt32Transcoder();
+        private static readonly IByteTranscoder<ulong> _UInt64Transcoder = new UInt64Transcoder();
+        private static readonly IByteTranscoder<DateTime> _DateTimeTranscoder = new DateTimeTranscoder();
+        private static readonly IByteTranscoder<decimal> _DecimalTranscoder = new DecimalTranscoder();
+        private static readonly IByteTranscoder<Guid> _GuidTranscoder = new GuidTranscoder();
+        private static readonly IByteTranscoder<IReadOnlyCollection<Guid>> _GuidCollectionTranscoder = new GuidCollectionTranscoder();
+        private static readonly IByteTranscoder<string> _StringTranscoder = new StringTranscoder();
+        private static readonly IByteTranscoder<Type> _TypeTranscoder = new TypeTranscoder();
+        private static readonly IByteTranscoder<Version> _VersionTranscoder = new VersionTranscoder();
+        private static readonly IByteTranscoder<System.Numerics.Vector3> _Vector3Transcoder = new Vector3Transcoder();
+        private static readonly IByteTranscoder<System.Numerics.Vector2> _Vector2Transcoder = new Vector2Transcoder();
+        private static readonly IByteTranscoder<ISolidColour> _ISolidColourTranscoder = new ISolidColourTranscoder();
+        private static readonly IByteTranscoder<IColour> _IColourTranscoder = new IColourTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<int>> _Int32SectionMarkerTranscoder = new Int32ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<long>> _Int64SectionMarkerTranscoder = new Int64ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<uint>> _UInt32SectionMarkerTranscoder = new UInt32ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<ISectionMarker<ulong>> _UInt64SectionMarkerTranscoder = new UInt64ISectionMarkerTranscoder();
+        private static readonly IByteTranscoder<IRensazaComponent> _IRensazaComponentTranscoder = new IRensazaComponentTranscoder();
+        private static readonly IByteTranscoder<IAttribute> _IAttributeTranscoder = new IAttributeTranscoder();
         #endregion
         #endregion
         #region Fields
@@ -596,8 +596,8 @@ namespace LanlaZa.Factories
 
             [typeof(IColour)] = GetIColourTranscoder(),
             [typeof(ISolidColour)] = GetISolidColourTranscoder(),
-            [typeof(RensazaGLTF.Version2.Specification.Interfaces.IMaterial)] = GetIMaterialTranscoder(),
-            [typeof(RensazaGLTF.Version2.Specification.Interfaces.IPBRMetallicRoughness)] = GetIPBRMetallicRoughnessTranscoder(),
+            [typeof(IMaterial)] = GetIMaterialTranscoder(),
+            [typeof(IPBRMetallicRoughness)] = GetIPBRMetallicRoughnessTranscoder(),
             [typeof(RensazaComponentMap)] = GetReadOnlyRensazaComponentMapTranscoder(),
             [typeof(IRensazaComponentMap)] = _GetRensazaComponentMapTranscoder(),
             [typeof(IContractMarkItemGeometry)] = GetContractMarkItemGeometryTranscoder(),
