@@ -26,27 +26,27 @@ namespace LanlaZa.Transcoders.Rensaza
         : IByteTranscoder<IRensazaComponentMap>, IByteTranscoder<IReadOnlyRensazaComponentMap>
     {
         private const byte _GuidByteLength = 16;
-        private const byte _ComponenetKeyByteLength = 1;
+        private const byte _ComponentKeyByteLength = 1;
         /// <summary>
         /// Each key-table entry is 1 + 4 = 5 bytes; three categories give a 15-byte table.
         /// </summary>
-        private const byte _ComponenetKeyDataByteLength = _ComponenetKeyByteLength + sizeof(Int32);
+        private const byte _ComponentKeyDataByteLength = _ComponentKeyByteLength + sizeof(Int32);
         /// <summary>
         /// One pair is a 16-byte identifier followed by a marker written in the remaining 16 bytes.
         /// </summary>
-        private const byte _CompnentMarkerPairByteLength = 32;
+        private const byte _ComponentMarkerPairByteLength = 32;
 
 
-        private const byte _CompnentKeysByteLengthOffset = sizeof(UInt32);
+        private const byte _ComponentKeysByteLengthOffset = sizeof(UInt32);
 
         /// <summary>
         /// 4 + 4 = 8 header bytes.
         /// </summary>
         private const byte _HeaderByteLength =
-            _CompnentKeysByteLengthOffset + 4; // byte length (UInt32) + total component keys byte length (UInt32)
+            _ComponentKeysByteLengthOffset + 4; // byte length (UInt32) + total component keys byte length (UInt32)
 
         private static readonly IByteTranscoder<RensazaComponentKey>
-            _ComponenetKeyTranscoder = new EnumTranscoder<RensazaComponentKey>();
+            _ComponentKeyTranscoder = new EnumTranscoder<RensazaComponentKey>();
 
         private static readonly IByteTranscoder<uint>
             _UInt32Transcoder = Factories.Transcoder.GetUInt32Transcoder();
@@ -71,19 +71,19 @@ namespace LanlaZa.Transcoders.Rensaza
         }
 
 
-        private static ulong _Transcode<TTorsalixComponentMap>(
-            TTorsalixComponentMap Value,
+        private static ulong _Transcode<TRensazaComponentMap>(
+            TRensazaComponentMap Value,
             Span<byte> Target)
-            where TTorsalixComponentMap : IReadOnlyRensazaComponentMap
+            where TRensazaComponentMap : IReadOnlyRensazaComponentMap
         {
-            var byteLength = _EvalBytesToWrite<TTorsalixComponentMap>(Value);
+            var byteLength = _EvalBytesToWrite<TRensazaComponentMap>(Value);
 
             var scKeys = Value.Keys;
             // For example, 2 keys give 10 table bytes, so pair data starts at byte 18.
-            var scKeysByteLength = ( uint ) (_ComponenetKeyDataByteLength * scKeys.Count);
+            var scKeysByteLength = ( uint ) (_ComponentKeyDataByteLength * scKeys.Count);
 
             UInt32Transcoder._Transcode(byteLength, Target);
-            UInt32Transcoder._Transcode(scKeysByteLength, Target.Slice(_CompnentKeysByteLengthOffset));
+            UInt32Transcoder._Transcode(scKeysByteLength, Target.Slice(_ComponentKeysByteLengthOffset));
 
 
             if (scKeys.Count > 0)
@@ -100,17 +100,17 @@ namespace LanlaZa.Transcoders.Rensaza
                     // count written matches the pairs that follow.
                     var componentMarkers = Value[key];
 
-                    _ComponenetKeyTranscoder.Transcode(key, Target.Slice(scKeyOffset));
-                    Int32Transcoder._Transcode(componentMarkers.Count, Target.Slice(scKeyOffset + _ComponenetKeyByteLength));
+                    _ComponentKeyTranscoder.Transcode(key, Target.Slice(scKeyOffset));
+                    Int32Transcoder._Transcode(componentMarkers.Count, Target.Slice(scKeyOffset + _ComponentKeyByteLength));
 
                     foreach (var cm in componentMarkers)
                     {
                         GuidTranscoder._Transcode(cm.Key, Target.Slice(cmDataOffset, _GuidByteLength));
                         Int64ISectionMarkerTranscoder._Transcode(cm.Value, Target.Slice(cmDataOffset + _GuidByteLength));
-                        cmDataOffset += _CompnentMarkerPairByteLength;
+                        cmDataOffset += _ComponentMarkerPairByteLength;
                     }
 
-                    scKeyOffset += _ComponenetKeyDataByteLength;
+                    scKeyOffset += _ComponentKeyDataByteLength;
                 }
             }
 
@@ -129,7 +129,7 @@ namespace LanlaZa.Transcoders.Rensaza
             var (totalByteLength, bytesRead) = UInt32Transcoder._Transcode(Value);
             counters.BytesRead = bytesRead;
 
-            (var scKeysByteLength, var keysBytesRead) = UInt32Transcoder._Transcode(Value.Slice(_CompnentKeysByteLengthOffset));
+            (var scKeysByteLength, var keysBytesRead) = UInt32Transcoder._Transcode(Value.Slice(_ComponentKeysByteLengthOffset));
             counters.InstanceBytesRead = keysBytesRead;
 
             counters.BytesRead += counters.InstanceBytesRead;
@@ -143,10 +143,10 @@ namespace LanlaZa.Transcoders.Rensaza
                 int cmDataOffset = _HeaderByteLength + ( int ) scKeysByteLength;
 
                 // The table byte length drives the loop: one step per 5-byte entry.
-                for (uint i = 0; i < scKeysByteLength; i += _ComponenetKeyDataByteLength)
+                for (uint i = 0; i < scKeysByteLength; i += _ComponentKeyDataByteLength)
                 {
-                    var skKey = _SetBytesRead(_ComponenetKeyTranscoder.Transcode(Value.Slice(scKeyOffset)), ref counters);
-                    var cmCount = _SetBytesRead(Int32Transcoder._Transcode(Value.Slice(scKeyOffset + _ComponenetKeyByteLength)), ref counters);
+                    var skKey = _SetBytesRead(_ComponentKeyTranscoder.Transcode(Value.Slice(scKeyOffset)), ref counters);
+                    var cmCount = _SetBytesRead(Int32Transcoder._Transcode(Value.Slice(scKeyOffset + _ComponentKeyByteLength)), ref counters);
 
                     var componentMarkers = new Dictionary<Guid, ISectionMarker<long>>();
 
@@ -160,7 +160,7 @@ namespace LanlaZa.Transcoders.Rensaza
                                     Value.Slice(cmDataOffset + _GuidByteLength)),
                                 ref counters);
 
-                        cmDataOffset += _CompnentMarkerPairByteLength;
+                        cmDataOffset += _ComponentMarkerPairByteLength;
 
                         // Dictionary.Add throws on a repeated identifier, as does the Add of a
                         // repeated key below.
@@ -170,7 +170,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
                     dataMap.Add(skKey, componentMarkers);
 
-                    scKeyOffset += _ComponenetKeyDataByteLength;
+                    scKeyOffset += _ComponentKeyDataByteLength;
                 }
 
                 returnValue = new RensazaComponentMap(dataMap);
@@ -186,9 +186,9 @@ namespace LanlaZa.Transcoders.Rensaza
         }
 
 
-        private static uint _EvalBytesToWrite<TTorsalixComponentMap>
-            (TTorsalixComponentMap Value)
-            where TTorsalixComponentMap : IReadOnlyRensazaComponentMap
+        private static uint _EvalBytesToWrite<TRensazaComponentMap>
+            (TRensazaComponentMap Value)
+            where TRensazaComponentMap : IReadOnlyRensazaComponentMap
         {
             // For example, one key with 3 pairs gives 8 + 5 + 3 * 32 = 109 bytes.
             uint byteLength = _HeaderByteLength;
@@ -197,11 +197,11 @@ namespace LanlaZa.Transcoders.Rensaza
 
             if (scKeys.Count > 0)
             {
-                byteLength += ( uint ) (_ComponenetKeyDataByteLength * scKeys.Count);
+                byteLength += ( uint ) (_ComponentKeyDataByteLength * scKeys.Count);
 
                 foreach (var key in scKeys)
                 {
-                    byteLength += ( uint ) (Value[key].Count * _CompnentMarkerPairByteLength);
+                    byteLength += ( uint ) (Value[key].Count * _ComponentMarkerPairByteLength);
                 }
             }
 
