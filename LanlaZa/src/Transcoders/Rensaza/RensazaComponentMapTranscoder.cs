@@ -25,7 +25,7 @@ namespace LanlaZa.Transcoders.Rensaza
     internal sealed class RensazaComponentMapTranscoder
         : IByteTranscoder<IRensazaComponentMap>, IByteTranscoder<IReadOnlyRensazaComponentMap>
     {
-        private const byte _GuidByteLength = 16;
+        private const byte _GuidByteLength = GuidTranscoder._ByteLength;
         private const byte _ComponentKeyByteLength = 1;
         /// <summary>
         /// Each key-table entry is 1 + 4 = 5 bytes; three categories give a 15-byte table.
@@ -43,7 +43,7 @@ namespace LanlaZa.Transcoders.Rensaza
         /// 4 + 4 = 8 header bytes.
         /// </summary>
         private const byte _HeaderByteLength =
-            _ComponentKeysByteLengthOffset + 4; // byte length (UInt32) + total component keys byte length (UInt32)
+            _ComponentKeysByteLengthOffset + sizeof(UInt32); // byte length (UInt32) + total component keys byte length (UInt32)
 
         private static readonly IByteTranscoder<RensazaComponentKey>
             _ComponentKeyTranscoder = new EnumTranscoder<RensazaComponentKey>();
@@ -53,7 +53,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
 
         [StructLayout(LayoutKind.Auto)]
-        private struct InstanceIntPtrs
+        private struct ReadCounters
         {
             public ulong InstanceBytesRead, BytesRead;
         }
@@ -61,7 +61,7 @@ namespace LanlaZa.Transcoders.Rensaza
         /// <summary>
         /// Records the bytes of the last read and adds them to the running total.
         /// </summary>
-        private static T _SetBytesRead<T>((T Value, ulong ByteCount) TranscoderResult, ref InstanceIntPtrs Counters)
+        private static T _SetBytesRead<T>((T Value, ulong ByteCount) TranscoderResult, ref ReadCounters Counters)
         {
             var (Value, InstanceBytesRead) = TranscoderResult;
             Counters.InstanceBytesRead = InstanceBytesRead;
@@ -115,14 +115,14 @@ namespace LanlaZa.Transcoders.Rensaza
             }
 
             // The length returned is the computed total, not a tally of writes.
-            return ( uint ) byteLength;
+            return byteLength;
         }
 
 
         [return: NotNull]
         private static (IRensazaComponentMap Item1, ulong Item2) _Transcode([DisallowNull] ReadOnlySpan<byte> Value)
         {
-            var counters = new InstanceIntPtrs();
+            var counters = new ReadCounters();
 
             IRensazaComponentMap? returnValue = null;
 
@@ -145,7 +145,7 @@ namespace LanlaZa.Transcoders.Rensaza
                 // The table byte length drives the loop: one step per 5-byte entry.
                 for (uint i = 0; i < scKeysByteLength; i += _ComponentKeyDataByteLength)
                 {
-                    var skKey = _SetBytesRead(_ComponentKeyTranscoder.Transcode(Value.Slice(scKeyOffset)), ref counters);
+                    var scKey = _SetBytesRead(_ComponentKeyTranscoder.Transcode(Value.Slice(scKeyOffset)), ref counters);
                     var cmCount = _SetBytesRead(Int32Transcoder._Transcode(Value.Slice(scKeyOffset + _ComponentKeyByteLength)), ref counters);
 
                     var componentMarkers = new Dictionary<Guid, ISectionMarker<long>>();
@@ -168,7 +168,7 @@ namespace LanlaZa.Transcoders.Rensaza
                     }
 
 
-                    dataMap.Add(skKey, componentMarkers);
+                    dataMap.Add(scKey, componentMarkers);
 
                     scKeyOffset += _ComponentKeyDataByteLength;
                 }
@@ -214,8 +214,7 @@ namespace LanlaZa.Transcoders.Rensaza
         {
             // Reads the total length from the header without checking that the span holds that
             // many bytes.
-            var byteLength = _UInt32Transcoder.Transcode(Value).Item1;
-            return byteLength;
+            return _UInt32Transcoder.Transcode(Value).Item1;
         }
 
         [return: NotNull]
@@ -286,9 +285,7 @@ namespace LanlaZa.Transcoders.Rensaza
         {
             ThrowHelper.AssertArgumentNotNull(Value).Length.CheckRangeThrow(_HeaderByteLength);
 
-            var (itemOne, itemTwo) = _Transcode(Value);
-
-            return (itemOne, itemTwo);
+            return _Transcode(Value);
         }
     }
 }
