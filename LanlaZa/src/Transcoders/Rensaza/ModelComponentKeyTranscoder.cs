@@ -22,7 +22,7 @@ namespace LanlaZa.Transcoders.Rensaza
     internal sealed class ModelComponentKeyTranscoder
         : IByteTranscoder<IModelComponentKey>, IByteTranscoder<ModelComponentKey>
     {
-        private const byte _GuidByteLength = 16;
+        private const byte _GuidByteLength = GuidTranscoder._ByteLength;
 
         private static readonly IByteTranscoder<ModelComponentKeyNullableProperties> _FlagTranscoder
             = new EnumTranscoder<ModelComponentKeyNullableProperties>();
@@ -208,9 +208,7 @@ namespace LanlaZa.Transcoders.Rensaza
         (IModelComponentKey Value, ulong BytesRead) IByteTranscoder<IModelComponentKey>.Transcode(
             [DisallowNull] ReadOnlySpan<byte> Value)
         {
-            var x = Transcode(Value);
-
-            return x;
+            return Transcode(Value);
         }
 
 
@@ -242,7 +240,7 @@ namespace LanlaZa.Transcoders.Rensaza
                     ref bytesRead);
             string? name = null;
             HashSet<Guid>? primaryMarkIDs = null;
-            HashSet<Guid>? primaryItemMarkIDs = null;
+            HashSet<Guid>? primaryMarkItemIDs = null;
 
             // Members whose flag is clear stay null, so null versus empty survives the round trip.
             if (flags != 0)
@@ -258,7 +256,7 @@ namespace LanlaZa.Transcoders.Rensaza
                         ? new HashSet<Guid>(
                             _Transcode(_GuidCollectionTranscoder, Value, ref bytesRead))
                         : null;
-                primaryItemMarkIDs =
+                primaryMarkItemIDs =
                     flags.HasFlag(ModelComponentKeyNullableProperties.PrimaryContractMarkItemIDs)
                         ? new HashSet<Guid>(
                             _Transcode(_GuidCollectionTranscoder, Value, ref bytesRead))
@@ -269,7 +267,7 @@ namespace LanlaZa.Transcoders.Rensaza
                 (
                     new ModelComponentKey(name, attributesID)
                     {
-                        PrimaryContractMarkIDs = primaryMarkIDs, PrimaryContractMarkItemIDs = primaryItemMarkIDs
+                        PrimaryContractMarkIDs = primaryMarkIDs, PrimaryContractMarkItemIDs = primaryMarkItemIDs
                     },
                     bytesRead);
         }
