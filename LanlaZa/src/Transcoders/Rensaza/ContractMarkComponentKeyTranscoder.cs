@@ -119,7 +119,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
             // The flag goes into the bytes reserved at the start, after all presence bits are
             // known.
-            _FlagTranscoder.Transcode(NullablesFlag, Target.Slice(0, (int)_NullablesFlagByteLength));
+            _FlagTranscoder.Transcode(NullablesFlag, Target.Slice(0, _NullablesFlagByteLength));
             // The returned count includes the flag bytes, so it equals the full encoded length.
             return Offset;
         }
@@ -202,8 +202,7 @@ namespace LanlaZa.Transcoders.Rensaza
             [NotNull] ReadOnlySpan<byte> Value)
         {
             // Delegates to the concrete-type reader and widens the result to the interface.
-            var (_Value, _Offset) = Transcode(Value);
-            return (_Value, _Offset);
+            return Transcode(Value);
         }
         #endregion
 
@@ -229,8 +228,8 @@ namespace LanlaZa.Transcoders.Rensaza
             // Fixed fields are always present and read first, in the same order they were written.
             var (Flag, Offset) = _FlagTranscoder.Transcode(Value);
 
-            Guid _AttributesID = _FromBytes(_GuidTranscoder, Value, ref Offset);
-            bool _IsTopLevelContractMark = _FromBytes(_BooleanTranscoder, Value, ref Offset);
+            Guid AttributesID = _FromBytes(_GuidTranscoder, Value, ref Offset);
+            bool IsTopLevelContractMark = _FromBytes(_BooleanTranscoder, Value, ref Offset);
             string? Name = null;
             HashSet<Guid>? PrimaryContractMarkIDs = null;
             HashSet<Guid>? PrimaryContractMarkItemIDs = null;
@@ -254,7 +253,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
             // Offset returned is the total bytes consumed, including the flag, so callers can
             // continue after this key.
-            return (new(Name, _AttributesID, _IsTopLevelContractMark)
+            return (new(Name, AttributesID, IsTopLevelContractMark)
             {
                 PrimaryContractMarkIDs = PrimaryContractMarkIDs,
                 PrimaryContractMarkItemIDs = PrimaryContractMarkItemIDs,

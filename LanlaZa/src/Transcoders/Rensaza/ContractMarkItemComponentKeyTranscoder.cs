@@ -99,7 +99,7 @@ namespace LanlaZa.Transcoders.Rensaza
 
             // The flag is filled into the reserved leading bytes after the name's presence is
             // known.
-            _FlagTranscoder.Transcode(NullablesFlag, Target.Slice(0, (int)_NullablesFlagByteLength));
+            _FlagTranscoder.Transcode(NullablesFlag, Target.Slice(0, _NullablesFlagByteLength));
             return Offset;
         }
 
@@ -169,8 +169,7 @@ namespace LanlaZa.Transcoders.Rensaza
         (IContractMarkItemComponentKey, ulong) IByteTranscoder<IContractMarkItemComponentKey>.Transcode(
             [NotNull] ReadOnlySpan<byte> Value)
         {
-            var (_Value, _Offset) = Transcode(Value);
-            return (_Value, _Offset);
+            return Transcode(Value);
         }
         #endregion
 
@@ -196,8 +195,8 @@ namespace LanlaZa.Transcoders.Rensaza
             // Both GUIDs are read unconditionally, in write order, before the optional name.
             var (Flag, Offset) = _FlagTranscoder.Transcode(Value);
 
-            Guid _AttributesID = _FromBytes(_GuidTranscoder, Value, ref Offset);
-            Guid _GeometryID = _FromBytes(_GuidTranscoder, Value, ref Offset);
+            Guid AttributesID = _FromBytes(_GuidTranscoder, Value, ref Offset);
+            Guid GeometryID = _FromBytes(_GuidTranscoder, Value, ref Offset);
             string? Name = null;
 
             if (Flag is not ContractMarkItemComponentKeyNullableProperties.None)
@@ -208,7 +207,7 @@ namespace LanlaZa.Transcoders.Rensaza
             }
 
             // Offset covers the flag, both GUIDs and any name, giving the total bytes consumed.
-            return (new(Name, _AttributesID, _GeometryID), Offset);
+            return (new(Name, AttributesID, GeometryID), Offset);
         }
 
         #endregion
