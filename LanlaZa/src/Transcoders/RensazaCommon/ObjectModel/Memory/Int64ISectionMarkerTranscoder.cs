@@ -38,7 +38,7 @@ namespace LanlaZa.Transcoders.RensazaCommon.ObjectModel.Memory
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal static (ISectionMarker<long> Value, ulong WroteByteLength) _Transcode(ReadOnlySpan<byte> Value)
+        internal static (ISectionMarker<long> Value, ulong BytesRead) _Transcode(ReadOnlySpan<byte> Value)
         {
             long Position;
             long Length;

@@ -18,11 +18,11 @@ namespace LanlaZa.Transcoders.RensazaCommon.ObjectModel.Memory
         /// The encoded marker is two fixed 8-byte unsigned values, position then length, so every
         /// marker takes exactly 16 bytes.
         /// </summary>
-        internal const byte _ByteLength = 16;
+        internal const byte _ByteLength = _DataSegmentMarkerSize + _DataSegmentMarkerSize;
         /// <summary>
         /// Offset of the length field; the position field fills bytes 0 to 7.
         /// </summary>
-        private const ushort _DataSegmentMarkerSize = 8;
+        private const ushort _DataSegmentMarkerSize = sizeof(ulong);
 
         /// <summary>
         /// Returns the total bytes written by both fields; the leading zero keeps the sum typed as
