@@ -92,7 +92,7 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
             // pass their measurements in so the collection is measured only once.
             if (!ByteLengthReference.HasValue)
             {
-                var HeaderByteLength = (ulong)IAttributeCollectionTranscoder._HeaderByteLength;
+                var ByteLength = (ulong)IAttributeCollectionTranscoder._HeaderByteLength;
                 var ByteLengths = Array.Empty<(IAttribute ByteLengthsKey, AttributeByteLengths Value)>();
 
                 if (Value.Count > 0)
@@ -103,25 +103,25 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
                         // or encoding throws.
                         ByteLengths = MicrosoftMemory.RentBuffer<(IAttribute, AttributeByteLengths)>(Value.Count);
 
-                        (HeaderByteLength, ByteLengths) = _GetByteLengthValues(Value, ByteLengths);
+                        (ByteLength, ByteLengths) = _GetByteLengthValues(Value, ByteLengths);
 
                         // The header stores the full size including its own 8 bytes, so the
                         // measured body length is increased by _HeaderByteLength.
                         TotalBytesWritten = _TranscodeValueCollection(Value, Target,
-                            HeaderByteLength + IAttributeCollectionTranscoder._HeaderByteLength, ByteLengths);
+                            ByteLength + IAttributeCollectionTranscoder._HeaderByteLength, ByteLengths);
                     }
                     finally
                         { MicrosoftMemory.ReturnBuffer(ByteLengths); }
                 }
                 else
-                    TotalBytesWritten = _TranscodeValueCollection(Value, Target, HeaderByteLength, ByteLengths);
+                    TotalBytesWritten = _TranscodeValueCollection(Value, Target, ByteLength, ByteLengths);
             }
             else
             {
                 // Precomputed lengths also exclude the header, so 8 (the header size) is added to
                 // get the total that is written into the header.
                 TotalBytesWritten =
-                    _TranscodeValueCollection(Value, Target, ByteLengthReference.Value.ByteLength + 8,
+                    _TranscodeValueCollection(Value, Target, ByteLengthReference.Value.ByteLength + _HeaderByteLength,
                         ByteLengthReference.Value.ByteLengths);
             }
 
@@ -412,7 +412,7 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
             var ValueResult = IAttributeCollectionTranscoder._Transcode<List<IAttribute>>(
                 Value.AssertArgumentNotNull().Slice(0, (int)_EvalBytesToRead(Value)));
             
-            return ((ICollection<IAttribute>)ValueResult.CollectionResult, ValueResult.ByteLength);
+            return (ValueResult.CollectionResult, ValueResult.ByteLength);
         }
 
         #endregion

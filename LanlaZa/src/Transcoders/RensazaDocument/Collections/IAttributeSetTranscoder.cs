@@ -34,7 +34,7 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
         /// </exception>
         /// <exception cref="OutOfMemoryException"> <paramref name="Value"/> is too large to serialize at once. </exception>
         public byte[] Transcode([NotNull] ISet<IAttribute> Value) => _AttributeTranscoderComposite
-            .Transcode((ICollection<IAttribute>)Value);
+            .Transcode(Value);
 
         /// <summary>
         /// Serializes <paramref name="Value"/> and stores the result in <paramref name="Target"/>. Returns the number of
@@ -51,7 +51,7 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
         /// <paramref name="Value"/>'s contains a name that is null, empty or consists of spaces.
         /// </exception>
         public ulong Transcode([NotNull] ISet<IAttribute> Value, [NotNull] Span<byte> Target) => _AttributeTranscoderComposite
-            .Transcode((ICollection<IAttribute>)Value, Target);
+            .Transcode(Value, Target);
 
         /// <summary>
         /// Deserializes <paramref name="Value"/> into a new instance of <see cref="ISet{T}"/> containing 
@@ -68,12 +68,8 @@ namespace LanlaZa.Transcoders.RensazaDocument.Collections
             // A new HashSet is created on each call. Duplicate attributes in the bytes collapse
             // according to the HashSet's equality, while the returned byte count still covers
             // every element read.
-            var ValueResult = IAttributeCollectionTranscoder._Transcode<HashSet<IAttribute>>(
+            return IAttributeCollectionTranscoder._Transcode<HashSet<IAttribute>>(
                 Value.AssertArgumentNotNull().Slice(0, (int)_EvalBytesToRead(Value)), new HashSet<IAttribute>());
-
-            var (CollectionResult, ByteLength) = ValueResult;
-            
-            return (CollectionResult, ByteLength);
         }
 
         #endregion
