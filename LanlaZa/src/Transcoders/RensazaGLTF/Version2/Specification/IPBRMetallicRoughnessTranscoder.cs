@@ -22,7 +22,7 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
     /// Public length checks read only this many leading bytes, which must be enough to work out the
     /// name's length.
     /// </summary>
-    private const Byte _HeaderByteLength = 8; // 8-byte header
+    private const Byte _HeaderByteLength = StringTranscoder._HeaderByteSize; // 8-byte header
     /// <summary>
     /// The base colour comes right after the two 4-byte factors: 4 + 4 = 8 bytes past the end of
     /// the name.
@@ -34,7 +34,7 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
     private static Byte _GetFixedSegmentByteLength()
     {
       // 25 bytes for the base colour plus 4 + 4 for the two factors gives a 33-byte fixed segment.
-      return (Byte)(25 +
+      return (Byte)(IColourTranscoder._ScaledByteLength +
                     SingleTranscoder._EvalBytesToWrite() * 2); // MetallicFactor & RoughnessFactor
     }
 
@@ -47,12 +47,12 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
     {
       // write required properties
       UInt64 variableSectionLength = ValueByteLength - _FixedSegmentByteLength;
-      Int32 transtoredLength = (Int32)variableSectionLength;
+      Int32 factorsOffset = (Int32)variableSectionLength;
 
       StringTranscoder._Transcode(Value.Name, Target, variableSectionLength);
-      SingleTranscoder._Transcode(Value.MetallicFactor, Target.Slice(transtoredLength));
-      SingleTranscoder._Transcode(Value.RoughnessFactor, Target.Slice(transtoredLength + sizeof(Single)));
-      IColourTranscoder._Transcode(Value.BaseColorFactor, Target.Slice(transtoredLength + _BaseColorFactorOffset));
+      SingleTranscoder._Transcode(Value.MetallicFactor, Target.Slice(factorsOffset));
+      SingleTranscoder._Transcode(Value.RoughnessFactor, Target.Slice(factorsOffset + sizeof(Single)));
+      IColourTranscoder._Transcode(Value.BaseColorFactor, Target.Slice(factorsOffset + _BaseColorFactorOffset));
     }
 
     internal static (IPBRMetallicRoughness Value, UInt64 BytesTranscoded) _Transcode(ReadOnlySpan<Byte> Value)
@@ -61,17 +61,17 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
 
       String name = nameDetails.Value!;
       UInt64 transcodedFromName = nameDetails.BytesTranscoded;
-      Int32 transtoredToFromName = (Int32)transcodedFromName;
+      Int32 factorsOffset = (Int32)transcodedFromName;
 
-      (Single Value, UInt64 BytesTranscoded) metallicDetails = SingleTranscoder._Transcode(Value.Slice(transtoredToFromName));
+      (Single Value, UInt64 BytesTranscoded) metallicDetails = SingleTranscoder._Transcode(Value.Slice(factorsOffset));
       Single metallicFactor = metallicDetails.Value;
       UInt64 transcodedToFromMetallic = metallicDetails.BytesTranscoded;
 
-      (Single Value, UInt64 BytesTranscoded) roughnessDetails = SingleTranscoder._Transcode(Value.Slice(transtoredToFromName + sizeof(Single)));
+      (Single Value, UInt64 BytesTranscoded) roughnessDetails = SingleTranscoder._Transcode(Value.Slice(factorsOffset + sizeof(Single)));
       Single roughnessFactor = roughnessDetails.Value;
       UInt64 transcodedToFromRough = roughnessDetails.BytesTranscoded;
 
-      (IColour Value, UInt64 BytesTranscoded) colourDetails = IColourTranscoder._Transcode(Value.Slice(transtoredToFromName + _BaseColorFactorOffset));
+      (IColour Value, UInt64 BytesTranscoded) colourDetails = IColourTranscoder._Transcode(Value.Slice(factorsOffset + _BaseColorFactorOffset));
       IColour baseColor = colourDetails.Value;
       UInt64 transcodedToFromColour = colourDetails.BytesTranscoded;
 
