@@ -18,7 +18,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry
     #region Type Specific Members
     internal const Byte _ByteLength = 8; // X Plane and Y Plane
 
-    internal const Byte _PlaneByteLegth = 4; // float
+    internal const Byte _PlaneByteLength = SingleTranscoder._ByteLength; // float
 
     internal const Byte _XPlaneOffset = 0;
     internal const Byte _YPlaneOffset = 4;
@@ -27,8 +27,8 @@ namespace LanlaZa.Transcoders.RensazaGeometry
     #region General
     internal static UInt64 _Transcode([NotNull] IReadOnlyCoordinate2D Value, [NotNull] Span<Byte> Target)
     {
-      SingleTranscoder._Transcode(Value.X, Target.Slice(_XPlaneOffset, _PlaneByteLegth));
-      SingleTranscoder._Transcode(Value.Y, Target.Slice(_YPlaneOffset, _PlaneByteLegth));
+      SingleTranscoder._Transcode(Value.X, Target.Slice(_XPlaneOffset, _PlaneByteLength));
+      SingleTranscoder._Transcode(Value.Y, Target.Slice(_YPlaneOffset, _PlaneByteLength));
 
       return _ByteLength;
     }
@@ -38,8 +38,8 @@ namespace LanlaZa.Transcoders.RensazaGeometry
     /// </summary>
     internal static (IReadOnlyCoordinate2D Value, UInt64 BytesTranscoded) _Transcode([NotNull] ReadOnlySpan<Byte> Value)
     {
-      (Single x, _) = SingleTranscoder._Transcode(Value.Slice(_XPlaneOffset, _PlaneByteLegth));
-      (Single y, _) = SingleTranscoder._Transcode(Value.Slice(_YPlaneOffset, _PlaneByteLegth));
+      (Single x, _) = SingleTranscoder._Transcode(Value.Slice(_XPlaneOffset, _PlaneByteLength));
+      (Single y, _) = SingleTranscoder._Transcode(Value.Slice(_YPlaneOffset, _PlaneByteLength));
 
       return (Geometry.GetReadOnlyCoordinate2D(x, y), _ByteLength);
     }

@@ -18,7 +18,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry
         /// The length is the 2D block plus one float, so Z follows X and Y directly.
         /// </summary>
         internal const Byte _ByteLength = IReadOnlyCoordinate2DTranscoder._ByteLength + SingleTranscoder._ByteLength;
-        internal const Byte _PlaneByteLegth = 4;
+        internal const Byte _PlaneByteLength = SingleTranscoder._ByteLength;
         internal const Byte _XPlaneOffset = 0;
         internal const Byte _YPlaneOffset = 4;
         /// <summary>
@@ -35,8 +35,8 @@ namespace LanlaZa.Transcoders.RensazaGeometry
             // X and Y are written at 0 and one float length, and Z at the end of the 2D part; the
             // caller must supply at least _ByteLength bytes or the slices throw.
             _ = SingleTranscoder._Transcode(Value: Value.X, Target: Target.Slice(start: 0, length: SingleTranscoder._ByteLength));
-            _ = SingleTranscoder._Transcode(Value: Value.Y, Target: Target.Slice(start: (Int32)SingleTranscoder._ByteLength, length: SingleTranscoder._ByteLength));
-            _ = SingleTranscoder._Transcode(Value: Value.Z, Target: Target.Slice(start: (Int32)_ZPlaneOffset, length: SingleTranscoder._ByteLength));
+            _ = SingleTranscoder._Transcode(Value: Value.Y, Target: Target.Slice(start: SingleTranscoder._ByteLength, length: SingleTranscoder._ByteLength));
+            _ = SingleTranscoder._Transcode(Value: Value.Z, Target: Target.Slice(start: _ZPlaneOffset, length: SingleTranscoder._ByteLength));
 
             return _ByteLength;
         }
@@ -47,7 +47,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry
         {
             // The floats are read back in the same X, Y, Z order and at the same offsets they were
             // written to.
-            var Result = Geometry.GetReadOnlyCoordinate3D(SingleTranscoder._Transcode(Value.Slice(start: 0, length: SingleTranscoder._ByteLength)).Item1, SingleTranscoder._Transcode(Value.Slice(start: (Int32)SingleTranscoder._ByteLength, length: SingleTranscoder._ByteLength)).Item1, SingleTranscoder._Transcode(Value.Slice(start: (Int32)_ZPlaneOffset, length: SingleTranscoder._ByteLength)).Item1);
+            var Result = Geometry.GetReadOnlyCoordinate3D(SingleTranscoder._Transcode(Value.Slice(start: 0, length: SingleTranscoder._ByteLength)).Item1, SingleTranscoder._Transcode(Value.Slice(start: SingleTranscoder._ByteLength, length: SingleTranscoder._ByteLength)).Item1, SingleTranscoder._Transcode(Value.Slice(start: _ZPlaneOffset, length: SingleTranscoder._ByteLength)).Item1);
 
             return (Result, _ByteLength);
         }

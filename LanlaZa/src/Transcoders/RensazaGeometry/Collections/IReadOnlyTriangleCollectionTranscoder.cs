@@ -133,7 +133,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Collections
 
             // Any object that is not a triangle collection of the same coordinate type is rejected
             // with an ArgumentException, not an invalid cast.
-            if ((Value as IReadOnlyTriangleCollection<TCoordinate>) is IReadOnlyTriangleCollection<TCoordinate> vValue)
+            if (Value is IReadOnlyTriangleCollection<TCoordinate> vValue)
             {
 
                 // Indices and DistinctVertices must be non-null before sizing walks them.

@@ -29,8 +29,8 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Collections
         /// Shared empty arrays are returned for zero counts so decoding empty data allocates
         /// nothing.
         /// </summary>
-        private static readonly uint[] _EmtypIndicesTranscode = Array.Empty<uint>();
-        private static readonly IReadOnlyVertex<TCoordinate>[] _EmtypVerticesTranscode = Array.Empty<IReadOnlyVertex<TCoordinate>>();
+        private static readonly uint[] _EmptyIndicesTranscode = Array.Empty<uint>();
+        private static readonly IReadOnlyVertex<TCoordinate>[] _EmptyVerticesTranscode = Array.Empty<IReadOnlyVertex<TCoordinate>>();
         private static readonly IByteTranscoder<IReadOnlyVertex<TCoordinate>> _VertexTranscoder =
             new IReadOnlyVertexTranscoder<TCoordinate>();
 
@@ -131,7 +131,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Collections
                                                                 uint IndicesCount)
         {
 
-            uint[] vIndices = _EmtypIndicesTranscode;
+            uint[] vIndices = _EmptyIndicesTranscode;
 
             ulong vByteLength = 0;
 
@@ -158,7 +158,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry.Collections
                                                                                          uint VerticesCount)
         {
 
-            IReadOnlyVertex<TCoordinate>[] vVertices = _EmtypVerticesTranscode;
+            IReadOnlyVertex<TCoordinate>[] vVertices = _EmptyVerticesTranscode;
 
             ulong vByteLength = 0;
 
