@@ -49,15 +49,15 @@ namespace LanlaZa.Transcoders.Rensaza
         #region FromBytes
 
         /// <param name="Transcoder">Transcoder to be used. </param>
-        /// <param name="Target">Merged Span of Flag bytes + Values bytes. </param>
-        /// <param name="Offset">Number of bytes to offset into the Target span.
+        /// <param name="Value">Merged Span of Flag bytes + Values bytes. </param>
+        /// <param name="Offset">Number of bytes to offset into the Value span.
         /// <br/>&#160; •  Ref parameter so that the offset can continually 
         /// be incremented across other transcodes. </param>
-        internal static T _FromBytes<T>(IByteTranscoder<T> Transcoder, ReadOnlySpan<byte> Target, ref ulong Offset)
+        internal static T _FromBytes<T>(IByteTranscoder<T> Transcoder, ReadOnlySpan<byte> Value, ref ulong Offset)
         {
             // Each read starts at Offset and advances it by the bytes the inner transcoder
             // consumed.
-            var (Result, TranscodeOffsetValue) = Transcoder.Transcode(Target.Slice((int)Offset));
+            var (Result, TranscodeOffsetValue) = Transcoder.Transcode(Value.Slice((int)Offset));
             Offset += TranscodeOffsetValue;
             return Result;
         }

@@ -50,9 +50,9 @@ namespace LanlaZa.Transcoders.Rensaza
         /// stay in sequence.
         /// </summary>
         internal static T _Transcode<T>(
-            IByteTranscoder<T> Transcoder, ReadOnlySpan<byte> Target, ref ulong Offset)
+            IByteTranscoder<T> Transcoder, ReadOnlySpan<byte> Value, ref ulong Offset)
         {
-            (var instance, var bytesRead) = Transcoder.Transcode(Target.Slice(( int ) Offset));
+            (var instance, var bytesRead) = Transcoder.Transcode(Value.Slice(( int ) Offset));
 
             Offset += bytesRead;
             return instance;

@@ -119,7 +119,7 @@ namespace LanlaZa.Transcoders.RensazaGeometry
             return (UInt64)(_HeaderByteLength + _GetVertexByteLengthWith(AvailableProperties));
         }
         internal static TCoordinate _ReadCoordinate(
-            ReadOnlySpan<Byte> Target,
+            ReadOnlySpan<Byte> Value,
             ref UInt64 Offset
         )
         {
@@ -132,14 +132,14 @@ namespace LanlaZa.Transcoders.RensazaGeometry
             {
                 case nameof(IReadOnlyCoordinate2D):
                     {
-                        IReadOnlyCoordinate2D Result = Geometry.GetReadOnlyCoordinate2D(SingleTranscoder._Transcode(Target.Slice(start: UseOffset + _RelCoordinateXOffset)).Item1, SingleTranscoder._Transcode(Target.Slice(start: UseOffset + _RelCoordinateYOffset)).Item1);
+                        IReadOnlyCoordinate2D Result = Geometry.GetReadOnlyCoordinate2D(SingleTranscoder._Transcode(Value.Slice(start: UseOffset + _RelCoordinateXOffset)).Item1, SingleTranscoder._Transcode(Value.Slice(start: UseOffset + _RelCoordinateYOffset)).Item1);
                         // Unsafe.As does no type check; it is only correct because the name switch
                         // has already confirmed that TCoordinate is this interface.
                         return Unsafe.As<IReadOnlyCoordinate2D, TCoordinate>(ref Result);
                     }
                 case nameof(IReadOnlyCoordinate3D):
                     {
-                        IReadOnlyCoordinate3D Result = Geometry.GetReadOnlyCoordinate3D(SingleTranscoder._Transcode(Target.Slice(start: UseOffset + _RelCoordinateXOffset)).Item1, SingleTranscoder._Transcode(Target.Slice(start: UseOffset + _RelCoordinateYOffset)).Item1, SingleTranscoder._Transcode(Target.Slice(start: UseOffset + _RelCoordinateZOffset)).Item1);
+                        IReadOnlyCoordinate3D Result = Geometry.GetReadOnlyCoordinate3D(SingleTranscoder._Transcode(Value.Slice(start: UseOffset + _RelCoordinateXOffset)).Item1, SingleTranscoder._Transcode(Value.Slice(start: UseOffset + _RelCoordinateYOffset)).Item1, SingleTranscoder._Transcode(Value.Slice(start: UseOffset + _RelCoordinateZOffset)).Item1);
                         return Unsafe.As<IReadOnlyCoordinate3D, TCoordinate>(ref Result);
                     }
                 default:
