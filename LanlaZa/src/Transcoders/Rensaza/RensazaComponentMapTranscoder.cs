@@ -88,11 +88,10 @@ namespace LanlaZa.Transcoders.Rensaza
 
             if (scKeys.Count > 0)
             {
-                var offset = ( int ) scKeysByteLength;
                 int scKeyOffset = _HeaderByteLength;
                 // Pair data follows the whole key table; pairs for every key are packed back to
                 // back in the same order as the table entries.
-                var cmDataOffset = _HeaderByteLength + offset;
+                var cmDataOffset = _HeaderByteLength + ( int ) scKeysByteLength;
 
                 foreach (var key in scKeys)
                 {
