@@ -52,10 +52,10 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
     /// </summary>
     internal static (IMaterial Value, UInt64 BytesTranscoded) _Transcode(ReadOnlySpan<Byte> Value)
     {
-      (MaterialNullableProperties IndexFlag, UInt64 BytesTranscoded) flagSection
+      (MaterialNullableProperties Nullables, UInt64 BytesTranscoded) flagSection
         = _FlagTranscoder.Transcode(Value.Slice(0, _NullablesFlagByteLength));
 
-      MaterialNullableProperties nullables = flagSection.IndexFlag;
+      MaterialNullableProperties nullables = flagSection.Nullables;
       UInt64 current = flagSection.BytesTranscoded;
 
       String? name = null;
@@ -164,10 +164,10 @@ namespace LanlaZa.Transcoders.RensazaGLTF.Version2.Specification
     /// </summary>
     internal static UInt64 _EvalBytesToRead(ReadOnlySpan<Byte> Value)
     {
-      (MaterialNullableProperties IndexFlag, UInt64 BytesTranscoded) flagSection
+      (MaterialNullableProperties Nullables, UInt64 BytesTranscoded) flagSection
         = _FlagTranscoder.Transcode(Value.Slice(0, _NullablesFlagByteLength));
 
-      MaterialNullableProperties nullables = flagSection.IndexFlag;
+      MaterialNullableProperties nullables = flagSection.Nullables;
       UInt64 byteLength = flagSection.BytesTranscoded;
 
       if (nullables.HasFlag(MaterialNullableProperties.Name))
