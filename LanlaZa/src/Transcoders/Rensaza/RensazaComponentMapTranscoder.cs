@@ -71,12 +71,12 @@ namespace LanlaZa.Transcoders.Rensaza
         }
 
 
-        private static ulong _Transcode<TRensazaComponentMap>(
-            TRensazaComponentMap Value,
+        private static ulong _Transcode<TTorsalixComponentMap>(
+            TTorsalixComponentMap Value,
             Span<byte> Target)
-            where TRensazaComponentMap : IReadOnlyRensazaComponentMap
+            where TTorsalixComponentMap : IReadOnlyRensazaComponentMap
         {
-            var byteLength = _EvalBytesToWrite<TRensazaComponentMap>(Value);
+            var byteLength = _EvalBytesToWrite<TTorsalixComponentMap>(Value);
 
             var scKeys = Value.Keys;
             // For example, 2 keys give 10 table bytes, so pair data starts at byte 18.
@@ -185,9 +185,9 @@ namespace LanlaZa.Transcoders.Rensaza
         }
 
 
-        private static uint _EvalBytesToWrite<TRensazaComponentMap>
-            (TRensazaComponentMap Value)
-            where TRensazaComponentMap : IReadOnlyRensazaComponentMap
+        private static uint _EvalBytesToWrite<TTorsalixComponentMap>
+            (TTorsalixComponentMap Value)
+            where TTorsalixComponentMap : IReadOnlyRensazaComponentMap
         {
             // For example, one key with 3 pairs gives 8 + 5 + 3 * 32 = 109 bytes.
             uint byteLength = _HeaderByteLength;
