@@ -15,13 +15,13 @@ namespace LanlaZa.Extensions.System
     /// Each entry is sized by DefaultInitializeSizedCacheEntry, so only a bounded number of types
     /// stay cached, and an evicted type is rebuilt by reflection on its next call.
     /// </summary>
-    private static readonly MemoryCache _PublicPropertiesCache = new MemoryCache ( new MemoryCacheOptions ( ) { SizeLimit = 18 } );
+    private static readonly MemoryCache _OrderedPropertiesCache = new MemoryCache ( new MemoryCacheOptions ( ) { SizeLimit = 18 } );
     private static IList<PropertyInfo> _CreatePublicPropertiesCacheEntry ( Microsoft.Extensions.Caching.Memory.ICacheEntry CacheEntry , Type Target )
     {
       RensazaCommon.Utilities.MicrosoftMemory.DefaultInitializeSizedCacheEntry ( CacheEntry );
       return Target.GetUncachedPublicProperties ( );
     }
-    private static readonly MemoryCache _OrderedPropertiesCache = new MemoryCache ( new MemoryCacheOptions ( ) { SizeLimit = 9 } );
+    private static readonly MemoryCache _PublicPropertiesCache = new MemoryCache ( new MemoryCacheOptions ( ) { SizeLimit = 9 } );
     private static IList<PropertyInfo> _CreateOrderedPropertiesCacheEntry ( Microsoft.Extensions.Caching.Memory.ICacheEntry CacheEntry , Type Target )
     {
       RensazaCommon.Utilities.MicrosoftMemory.DefaultInitializeSizedCacheEntry ( CacheEntry );
@@ -35,7 +35,7 @@ namespace LanlaZa.Extensions.System
         // The key is derived from the type, so repeated calls for the same type reuse one cached
         // list.
         string Key = RensazaCommon.Utilities.MicrosoftMemory.GetorCreateCacheKey ( This );
-        return _OrderedPropertiesCache.GetOrCreate ( Key , ( CacheEntry ) => { return _CreatePublicPropertiesCacheEntry ( CacheEntry , This ); } );
+        return _PublicPropertiesCache.GetOrCreate ( Key , ( CacheEntry ) => { return _CreatePublicPropertiesCacheEntry ( CacheEntry , This ); } );
       }
       // A null type gets a fresh empty array each time, and nothing is cached for it.
       return new PropertyInfo[ ] { };
@@ -45,7 +45,7 @@ namespace LanlaZa.Extensions.System
       if ( This != null )
       {
         string Key = RensazaCommon.Utilities.MicrosoftMemory.GetorCreateCacheKey ( This );
-        return _PublicPropertiesCache.GetOrCreate ( Key , ( CacheEntry ) => { return _CreateOrderedPropertiesCacheEntry ( CacheEntry , This ); } );
+        return _OrderedPropertiesCache.GetOrCreate ( Key , ( CacheEntry ) => { return _CreateOrderedPropertiesCacheEntry ( CacheEntry , This ); } );
       }
       return new PropertyInfo[ ] { };
     }
