@@ -16,13 +16,13 @@ namespace LanlaZa.Extensions.System
     /// stay cached, and an evicted type is rebuilt by reflection on its next call.
     /// </summary>
     private static readonly MemoryCache _OrderedPropertiesCache = new MemoryCache ( new MemoryCacheOptions ( ) { SizeLimit = 18 } );
-    private static IList<PropertyInfo> _CreatePublicPropertiesCacheEntry ( Microsoft.Extensions.Caching.Memory.ICacheEntry CacheEntry , Type Target )
+    private static IList<PropertyInfo> _CreatePublicPropertiesCacheEntry ( ICacheEntry CacheEntry , Type Target )
     {
       RensazaCommon.Utilities.MicrosoftMemory.DefaultInitializeSizedCacheEntry ( CacheEntry );
       return Target.GetUncachedPublicProperties ( );
     }
     private static readonly MemoryCache _PublicPropertiesCache = new MemoryCache ( new MemoryCacheOptions ( ) { SizeLimit = 9 } );
-    private static IList<PropertyInfo> _CreateOrderedPropertiesCacheEntry ( Microsoft.Extensions.Caching.Memory.ICacheEntry CacheEntry , Type Target )
+    private static IList<PropertyInfo> _CreateOrderedPropertiesCacheEntry ( ICacheEntry CacheEntry , Type Target )
     {
       RensazaCommon.Utilities.MicrosoftMemory.DefaultInitializeSizedCacheEntry ( CacheEntry );
       return Target.GetPublicProperties ( ).OrderBy ( x => x.Name ).ToArray ( );
