@@ -61,7 +61,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
                     try
                     {
                         IAssetContainerScene SceneNodeCreator = Result.WithScene(Model.Name);
-                        _BuildContractMarkNode(Model, SceneNodeCreator);
+                        _BuildModelNode(Model, SceneNodeCreator);
                     }
                     catch (Exception e)
                     {
@@ -83,7 +83,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
             _ProgressEmitter.UpdateProgress(0.0f);
             IAssetContainerNode ParentNode = NodeCreator.WithNode(null);
             _ProgressEmitter.UpdateProgress(0.002f);
-            Source.ForEach((IModel Model) => _BuildContractMarkNode(Model, ParentNode));
+            Source.ForEach((IModel Model) => _BuildModelNode(Model, ParentNode));
             _ProgressEmitter.PushProgressCompleteUpdate();
         }
 
@@ -91,7 +91,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
         /// A new builder per model keeps each model's progress and error state separate; its
         /// progress is forwarded into this emitter.
         /// </summary>
-        private void _BuildContractMarkNode(IModel Element, IAssetContainerNodeCreator NodeCreator)
+        private void _BuildModelNode(IModel Element, IAssetContainerNodeCreator NodeCreator)
         {
             ModelAssetContainerBuilder Builder = new ModelAssetContainerBuilder();
             Builder.OnProgressUpdated += _ProgressEmitter.OnNodeBuilderProgressUpdated;
