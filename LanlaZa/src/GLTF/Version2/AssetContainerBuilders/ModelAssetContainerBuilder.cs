@@ -51,14 +51,14 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
             _ProgressEmitter.UpdateProgress(0.0f);
 
             IAssetContainer Result = null;
-            IAssetContainerScene Scenes = null;
+            IAssetContainerScene Scene = null;
             // Setup failures are recorded, not thrown, so the caller still gets progress
             // completion and a possibly null result.
             try
             {
                 Result = GLTFv2.GetAssetContainer(null, Source._GetAssetContainerName());
                 _ProgressEmitter.UpdateProgress(0.001f);
-                Scenes = Result.WithScene(Source.Name);
+                Scene = Result.WithScene(Source.Name);
                 _ProgressEmitter.UpdateProgress(0.002f);
             }
             catch (Exception e)
@@ -66,10 +66,10 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
                 _ProgressEmitter.Exceptions.Add(e);
             }
 
-            // Elements are built only when setup succeeded; on a setup failure Scenes may be null.
+            // Elements are built only when setup succeeded; on a setup failure Scene may be null.
             if (_ProgressEmitter.Exceptions.IsEmpty)
             {
-                _BuildNode(Source, Scenes);
+                _BuildNode(Source, Scene);
             }
             // Completion is pushed even when errors were collected, so listeners always see the
             // end of the build.
