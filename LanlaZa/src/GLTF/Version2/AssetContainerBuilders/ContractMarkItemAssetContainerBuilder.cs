@@ -91,9 +91,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 						{
 							IReadOnlyCoordinate3D y = x.Normal;
 							if(y is null) continue;
-							// The casts pick X and Y through the base coordinate interfaces; the
-							// values are the same normal components.
-							yield return (((IReadOnlyCoordinate)y!).X, ((IReadOnlyCoordinate2D)y!).Y, y.Z);
+							yield return (y.X, y.Y, y.Z);
 						}
 						break;
 				}
@@ -101,7 +99,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 			{
-				return (System.Collections.IEnumerator)this.GetEnumerator();
+				return this.GetEnumerator();
 			}
 			#endregion Methods
 
@@ -200,8 +198,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 			try
 			{
 				AssetContainer = GLTFv2.GetAssetContainer(null, Source._GetAssetContainerName());
-				// The cast selects Name from IRensazaComponent specifically.
-				SingleScene = AssetContainer.WithScene(((IRensazaComponent)Source).Name);
+				SingleScene = AssetContainer.WithScene(Source.Name);
 			}
 			catch(Exception TheException) { _ProgressEmitter.Exceptions.Add(TheException); }
 
