@@ -79,19 +79,19 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 				switch(_Target)
 				{
 					case VertexNullableProperties.Position:
-						foreach(IReadOnlyVertex<IReadOnlyCoordinate3D?> x in _Source)
+						foreach(IReadOnlyVertex<IReadOnlyCoordinate3D?> Vertex in _Source)
 						{
-							IReadOnlyCoordinate3D y = x.Position;
-							if(y is null) continue;
-							yield return (y!.X, y.Y, y.Z);
+							IReadOnlyCoordinate3D Coordinate = Vertex.Position;
+							if(Coordinate is null) continue;
+							yield return (Coordinate.X, Coordinate.Y, Coordinate.Z);
 						}
 						break;
 					case VertexNullableProperties.Normal:
-						foreach(IReadOnlyVertex<IReadOnlyCoordinate3D?> x in _Source)
+						foreach(IReadOnlyVertex<IReadOnlyCoordinate3D?> Vertex in _Source)
 						{
-							IReadOnlyCoordinate3D y = x.Normal;
-							if(y is null) continue;
-							yield return (y.X, y.Y, y.Z);
+							IReadOnlyCoordinate3D Coordinate = Vertex.Normal;
+							if(Coordinate is null) continue;
+							yield return (Coordinate.X, Coordinate.Y, Coordinate.Z);
 						}
 						break;
 				}
