@@ -56,7 +56,7 @@ namespace LanlaZa.GLTF.Version2
             _MAssetContainerBuilder = new ModelAssetContainerBuilder();
             _MCollectionAssetContainerBuilder = new ModelCollectionAssetContainerBuilder();
 
-            ((AProgressEmitter<IOException>)_GLBWriter).OnProgressUpdated += _OnGLBWriterProgressUpdated;
+            _GLBWriter.OnProgressUpdated += _OnGLBWriterProgressUpdated;
 
             _CMAssetContainerBuilder.OnProgressUpdated += _OnAssetContainerBuilderProgressUpdated;
             _CMCollectionAssetContainerBuilder.OnProgressUpdated += _OnAssetContainerBuilderProgressUpdated;
