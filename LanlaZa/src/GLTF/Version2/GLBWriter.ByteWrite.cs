@@ -49,9 +49,9 @@ namespace LanlaZa.GLTF.Version2
 				_UpdateProgress(1f - _Progress);
 				InvokeOnProgressComplete(Destination, EventType.Success, null);
 			}
-			catch (IOException JsonException)
+			catch (IOException TheException)
 			{
-				InvokeOnProgressComplete(Destination, EventType.Failure, JsonException);
+				InvokeOnProgressComplete(Destination, EventType.Failure, TheException);
 			}
 		}
 
