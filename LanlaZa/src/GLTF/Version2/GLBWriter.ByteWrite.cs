@@ -247,7 +247,7 @@ namespace LanlaZa.GLTF.Version2
 				SourceBuffer.ForEach<byte>(BufferedDestination.WriteByte);
 				BufferedDestination.Flush();
 				// The chunk is padded with zeros to a 4-byte boundary, as its length above says.
-				_Destination.AlignToBoundary(4u, 0x00);
+				_Destination.AlignToBoundary(_BufferAlignment, 0x00);
 			}
 			_UpdateProgress(0.25f);
 		}
