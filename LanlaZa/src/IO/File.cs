@@ -75,11 +75,11 @@ namespace LanlaZa.IO {
     /// Zero-fills from the end of the file up to Offset, so a write past the end leaves no
     /// undefined gap.
     /// </summary>
-    private static void _PaddFileContent(
-      FileStream WriteStream, long Offset, long UInt64FileLength
+    private static void _PadFileContent(
+      FileStream WriteStream, long Offset, long FileLength
     ) {
       WriteStream.Seek(0, SeekOrigin.End);
-      ulong PaddingRequired = unchecked((ulong)Offset - unchecked((ulong)UInt64FileLength));
+      ulong PaddingRequired = unchecked((ulong)Offset - unchecked((ulong)FileLength));
       bool PaddingLTInt32Max = PaddingRequired <= int.MaxValue;
       // The rented buffer is capped at int.MaxValue bytes; larger padding is written in chunks of
       // that size.
@@ -87,17 +87,17 @@ namespace LanlaZa.IO {
         Buffer.Zero();
         if(PaddingLTInt32Max) WriteStream.Write(new ReadOnlySpan<byte>(Buffer, 0, unchecked((int)PaddingRequired)));
         else {
-          ulong Padd = PaddingRequired;
+          ulong RemainingPadding = PaddingRequired;
           Span<byte> SpanBuffer = new(Buffer);
-          while(Padd > 0)
-            if(Padd > int.MaxValue) {
+          while(RemainingPadding > 0)
+            if(RemainingPadding > int.MaxValue) {
               WriteStream.Write(SpanBuffer);
               // Subtracts int.MaxValue rather than the buffer length, so the loop relies on the
               // buffer holding exactly that many bytes.
-              Padd -= int.MaxValue;
+              RemainingPadding -= int.MaxValue;
             } else {
-              WriteStream.Write(SpanBuffer.Slice(0, unchecked((int)Padd)));
-              Padd = 0;
+              WriteStream.Write(SpanBuffer.Slice(0, unchecked((int)RemainingPadding)));
+              RemainingPadding = 0;
             }
         }
       });
@@ -117,7 +117,7 @@ namespace LanlaZa.IO {
       lock(_WriteLock) {
         using FileStream WriteStream = _FileInfo.OpenWrite();
         // With Length 10 and Offset 16, six zero bytes are written before the content lands at 16.
-        if(Offset > WriteStream.Length) _PaddFileContent(WriteStream, Offset, WriteStream.Length);
+        if(Offset > WriteStream.Length) _PadFileContent(WriteStream, Offset, WriteStream.Length);
         WriteStream.Seek(Offset, SeekOrigin.Begin);
         WriteStream.Write(Content);
         WriteStream.Flush();
