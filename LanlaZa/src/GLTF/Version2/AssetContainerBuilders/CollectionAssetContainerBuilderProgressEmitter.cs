@@ -75,7 +75,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
                     _ProgressUpdatedDelegate(_Progress, EventType.Error, new AggregateException(new Exception[] { Exception }));
             }
         }
-        public void OnNodeBuilderProgressUpdated(object se, IProgressEventArgs<AggregateException> ev)
+        public void OnNodeBuilderProgressUpdated(object sender, IProgressEventArgs<AggregateException> ev)
         {
             // Reports of zero are ignored, so a builder does not count toward the average until it
             // has made some progress. This also keeps the count from being zero when dividing
@@ -84,7 +84,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
             {
                 // Keeps only the highest progress seen for each sender, so the combined value
                 // cannot fall because of a late or out-of-order report.
-                _ProgressMap.AddOrUpdate((IProgressEmitter<AggregateException>)se,  ev, (_, PreviousEv) => (ev.Progress > PreviousEv.Progress) ? ev : PreviousEv);
+                _ProgressMap.AddOrUpdate((IProgressEmitter<AggregateException>)sender,  ev, (_, PreviousEv) => (ev.Progress > PreviousEv.Progress) ? ev : PreviousEv);
 
                 float resultProgress = 0f;
 

@@ -156,7 +156,7 @@ namespace LanlaZa.GLTF.Version2.AssetContainerBuilders
 			{
 				_ProgressEmitter.OnNodeBuilderProgressUpdated
 				(
-					se: this, ev: new ProgressEventArgs<AggregateException>(
+					sender: this, ev: new ProgressEventArgs<AggregateException>(
 						Progress: 1f / SourceCount,
 						TheException: null,
 						paramEventType: EventType.Default
